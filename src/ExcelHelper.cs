@@ -21,7 +21,7 @@ namespace IxbeZo
         /// <summary>
         /// Both are replaced on every read or write call; fs stays open until Dispose.
         /// </summary>
-        NPOI.SS.UserModel.Workbook workbook = null;
+        NPOI.SS.UserModel.IWorkbook workbook = null;
         FileStream fs = null;
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace IxbeZo
         /// <returns></returns>
         public DataTable ExcelToDataTable(string sheetName, bool isFirstRowColumn)
         {
-            NPOI.SS.UserModel.Sheet sheet = null;
+            NPOI.SS.UserModel.ISheet sheet = null;
             DataTable data = new DataTable();
             int startRow = 0;
 
@@ -71,7 +71,7 @@ namespace IxbeZo
                 if (sheet != null)
                 {
                     // FirstRow
-                    NPOI.SS.UserModel.Row firstRow = sheet.GetRow(0);
+                    NPOI.SS.UserModel.IRow firstRow = sheet.GetRow(0);
                     // LastColumn
                     int cellCount = firstRow.LastCellNum;
 
@@ -86,7 +86,7 @@ namespace IxbeZo
                         // returns null.
                         for (j = firstRow.FirstCellNum; j < cellCount; ++j)
                         {
-                            NPOI.SS.UserModel.Cell cell = firstRow.GetCell(j);
+                            NPOI.SS.UserModel.ICell cell = firstRow.GetCell(j);
                             if (cell == null) continue;
 
                             string cellValue = cell.ToString();
@@ -125,7 +125,7 @@ namespace IxbeZo
                     // (3)For Data
                     for (int i = startRow; i <= rowCount; ++i)
                     {
-                        NPOI.SS.UserModel.Row row = sheet.GetRow(i);
+                        NPOI.SS.UserModel.IRow row = sheet.GetRow(i);
                         if (row == null) continue; // ignore empty row
                         cellCount = row.LastCellNum;
 
@@ -163,7 +163,7 @@ namespace IxbeZo
             int i = 0;
             int j = 0;
             int count = 0;
-            NPOI.SS.UserModel.Sheet sheet = null;
+            NPOI.SS.UserModel.ISheet sheet = null;
 
             // Opened outside the try, so a failure to open the file throws to the caller instead
             // of returning -1.
@@ -184,7 +184,7 @@ namespace IxbeZo
 
                 if (isColumnWritten == true)	//写入DataTable的列名
                 {
-                    NPOI.SS.UserModel.Row row0 = sheet.CreateRow(0);
+                    NPOI.SS.UserModel.IRow row0 = sheet.CreateRow(0);
                     for (j = 0; j < data.Columns.Count; ++j)
                     {
                         row0.CreateCell(j).SetCellValue(data.Columns[j].ColumnName);
@@ -199,7 +199,7 @@ namespace IxbeZo
                 //指定合格的行数
                 for (i = 0; i < data.Rows.Count; ++i)
                 {
-                    NPOI.SS.UserModel.Row row = sheet.CreateRow(count);
+                    NPOI.SS.UserModel.IRow row = sheet.CreateRow(count);
 
                     //指定符合要求的列数
                     for (j = 0; j < data.Columns.Count; ++j)
@@ -239,7 +239,7 @@ namespace IxbeZo
             int i = 0;
             int j = 0;
             int count = 0;
-            NPOI.SS.UserModel.Sheet sheet = null;
+            NPOI.SS.UserModel.ISheet sheet = null;
 
             try
             {
@@ -270,7 +270,7 @@ namespace IxbeZo
                 {
                     if (isColumnWritten == true)	//写入DataTable的列名
                     {
-                        NPOI.SS.UserModel.Row row0 = sheet.CreateRow(0);
+                        NPOI.SS.UserModel.IRow row0 = sheet.CreateRow(0);
                         for (j = 0; j < data.Columns.Count; ++j)
                         {
                             row0.CreateCell(j).SetCellValue(data.Columns[j].ColumnName);
@@ -287,7 +287,7 @@ namespace IxbeZo
                         //指定合格的行数
                         for (i = 0; i < max; ++i)
                         {
-                            NPOI.SS.UserModel.Row row = sheet.CreateRow(i + 1);
+                            NPOI.SS.UserModel.IRow row = sheet.CreateRow(i + 1);
 
                             //指定符合要求的列数
                             for (j = 0; j < data.Columns.Count; ++j)
@@ -309,7 +309,7 @@ namespace IxbeZo
                 {
                     // startIndexOfData + rowCount must not exceed data.Rows.Count; otherwise the
                     // exception skips the save and the method returns -1.
-                    NPOI.SS.UserModel.Row row = sheet.CreateRow(count);
+                    NPOI.SS.UserModel.IRow row = sheet.CreateRow(count);
 
                     //指定符合要求的列数
                     for (j = 0; j < data.Columns.Count; ++j)
