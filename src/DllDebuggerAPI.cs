@@ -68,6 +68,33 @@ namespace IxbeZo
         /// to native code.
         /// </summary>
         public const int MAX_REG_NUM = 384;
+        /// <summary>
+        /// Sizes the arrays handed in S_PreReg, which must hold exactly MAX_REG_NUM elements.
+        /// </summary>
+        public const int MAX_I2C_SEQ_NUM = MAX_REG_NUM;
+
+        /// <summary>
+        /// The operation that DLL_GPLB32SetOptType selects (its first byte), numbered as the
+        /// literal pairs of the verify flow use them: (1, 2) reads registers, (5, 5) the boot
+        /// flash and (6, 5) the code flash.
+        /// </summary>
+        public enum enFT_GPLB32_CFG_RW : byte
+        {
+            enFT_GPLB32_CFG_READ = 1,
+            enFT_GPLB32_CFG_WRITE = 2,
+            enFT_GPLB32_CFG_ERASE = 3,
+            enFT_GPLB32_CFG_BFLASH_READ = 5,
+            enFT_GPLB32_CFG_CFLASH_READ = 6
+        };
+
+        /// <summary>
+        /// The bus that DLL_GPLB32SetOptType selects (its second byte).
+        /// </summary>
+        public enum enFT_GPLB32_CMD : byte
+        {
+            enFT_GPLB32_BIIC_CMD = 2,
+            enFT_GPLB32_LBIC_CMD = 5
+        };
         public const int MAX_VALUE = 250;
         /// <summary>
         /// Written only by _DeviceStatusCallback, and each call overwrites the previous value.

@@ -14,7 +14,6 @@ using System.Windows.Markup;
 using System.Windows.Automation.Peers;// Needed to build AutomationPeer object
 using System.Windows.Automation;
 
-using GPLIB;
 using System.Windows.Interop;
 using System.Data;          //添加
 

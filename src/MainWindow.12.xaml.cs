@@ -583,9 +583,9 @@ namespace IxbeZo
         {
             byte byFocEFreqMin = 0;
 
-            // Steps of 0.2, e.g. 3.0 gives 15. The division is in double, so results can fall just
-            // below the whole number and be truncated by one; values above 51 overflow the byte.
-            byFocEFreqMin = (byte)(fFocEFreqMin / 0.2);
+            // Steps of 0.2, e.g. 3.0 gives 15. Rounded, since the division in double can fall just
+            // below the whole number; values above 51 overflow the byte.
+            byFocEFreqMin = (byte)Math.Round(fFocEFreqMin / 0.2);
 
             return byFocEFreqMin;
         }

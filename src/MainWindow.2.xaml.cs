@@ -138,11 +138,11 @@ namespace IxbeZo
         {
             get
             {
-                return ep;
+                return m_paramStructureDef;
             }
             set
             {
-                ep = value;
+                m_paramStructureDef = value;
             }
         }
 

@@ -20,12 +20,6 @@ namespace IxbeZo
     /// </summary>
     public partial class MainWindow : Window
     {
-      
-        public ParamStructureDef m_sMotorParamCfg
-        {
-            get;            
-            set;
-        }
 
         #region 对轴设置
 
@@ -174,12 +168,6 @@ namespace IxbeZo
 
         #endregion
 
-        /// <summary>
-        /// Holds the last control mode that was 1 or 2, so other modes can keep showing that mode's
-        /// units. It starts at 0, and in that case the fallback branch leaves the labels and text
-        /// untouched.
-        /// </summary>
-        private byte m_byPreCtrlMode;
         /// <summary>
         /// Passing true makes the min/max fields and XON0 editable and locks the Y points. Passing
         /// false does the reverse. Always returns 0.

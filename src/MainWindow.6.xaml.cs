@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Threading;
 using System.Runtime.CompilerServices;
-using IxbeZo.Helper;
 using IxbeZo;
 using System.ComponentModel;
 using Microsoft.Win32;
@@ -212,6 +211,164 @@ namespace IxbeZo
             ConverUIToParam();
             return true;
         }
+        /// <summary>
+        /// Gives every field of m_sMotorParamCfg its default: the resource value where the code
+        /// names a default resource, otherwise a valid slider tick, a combo index or a flag.
+        /// </summary>
+        private void Init2DefaultConfig()
+        {
+            // 电机硬件参数
+            m_sMotorParamCfg.m_sMotorParamHwCfg.byJiDuiShu = byte.Parse((string)FindResource("TextBox_JiDuiShu"));
+            m_sMotorParamCfg.m_sMotorParamHwCfg.byFanDaBeiShu = 0;
+            m_sMotorParamCfg.m_sMotorParamHwCfg.fDianZu = float.Parse((string)FindResource("TextBox_DianZu"));
+            m_sMotorParamCfg.m_sMotorParamHwCfg.fDianGan = float.Parse((string)FindResource("TextBox_DianGan"));
+            m_sMotorParamCfg.m_sMotorParamHwCfg.fFanDianDongShi = float.Parse((string)FindResource("TextBox_FanDianDongShi"));
+            m_sMotorParamCfg.m_sMotorParamHwCfg.fCaiYangDDianZu = float.Parse((string)FindResource("TextBox_CaiYandDianZu"));
+
+            // FOC参数: slider values are ticks of their Cfg_Foc... resources
+            m_sMotorParamCfg.m_sFocParamCfg.bySMPMode = 0;
+            m_sMotorParamCfg.m_sFocParamCfg.byStaTsam0En = 0;
+            m_sMotorParamCfg.m_sFocParamCfg.byPllSmoEn = 0;
+            m_sMotorParamCfg.m_sFocParamCfg.byStaPllEn = 0;
+            m_sMotorParamCfg.m_sFocParamCfg.bySeg7En = 0;
+            m_sMotorParamCfg.m_sFocParamCfg.bySta7SegEn = 0;
+            m_sMotorParamCfg.m_sFocParamCfg.byAtanEn = 0;
+            m_sMotorParamCfg.m_sFocParamCfg.byStaSin = 0;
+            m_sMotorParamCfg.m_sFocParamCfg.wFreqBase = 640;
+            m_sMotorParamCfg.m_sFocParamCfg.bySampleTime = 3;
+            m_sMotorParamCfg.m_sFocParamCfg.bySpdBw = 1;
+            m_sMotorParamCfg.m_sFocParamCfg.byEbwMode = 1;
+            m_sMotorParamCfg.m_sFocParamCfg.fLeadAngleSet = 8.47f;
+            m_sMotorParamCfg.m_sFocParamCfg.byEkNum = 1;
+            m_sMotorParamCfg.m_sFocParamCfg.wEbw = ushort.Parse((string)FindResource("Cfg_FocEbwTxtBox"));
+            m_sMotorParamCfg.m_sFocParamCfg.fAtoBw = float.Parse((string)FindResource("Cfg_FocAtoBw"));
+
+            // IPD/预定位参数
+            m_sMotorParamCfg.m_sIpdAlignCfg.byRpdAlignEn = 0;
+            m_sMotorParamCfg.m_sIpdAlignCfg.byAlignDuty = 0;
+            m_sMotorParamCfg.m_sIpdAlignCfg.byAlignTime = 0;
+            m_sMotorParamCfg.m_sIpdAlignCfg.byRPD10 = 0;
+            m_sMotorParamCfg.m_sIpdAlignCfg.byRPD11 = 0;
+            m_sMotorParamCfg.m_sIpdAlignCfg.byRPD12 = 1;
+            m_sMotorParamCfg.m_sIpdAlignCfg.byRPD20 = 0;
+            m_sMotorParamCfg.m_sIpdAlignCfg.byRPD21 = 3;
+
+            // 启动参数: speed control (mode 2)
+            m_sMotorParamCfg.m_sStartCfg.byControlMode = 2;
+            m_sMotorParamCfg.m_sStartCfg.byFocEfreqAccx = 15;
+            m_sMotorParamCfg.m_sStartCfg.byFocEfreqHold = 0;
+            m_sMotorParamCfg.m_sStartCfg.byCloSpeed = 0;
+            m_sMotorParamCfg.m_sStartCfg.fStartCurrent = float.Parse((string)FindResource("Cfg_StartCurrent"));
+            m_sMotorParamCfg.m_sStartCfg.fFocEfreqMinx = 1.4f;
+
+            // 运行参数
+            m_sMotorParamCfg.m_sRunCfg.byStaIncTime = 0;
+            m_sMotorParamCfg.m_sRunCfg.byStbInc = 3;
+            m_sMotorParamCfg.m_sRunCfg.byStaInc = 3;
+            m_sMotorParamCfg.m_sRunCfg.byWoutMax = byte.Parse((string)FindResource("Cfg_RunWoutMaxDef"));
+            m_sMotorParamCfg.m_sRunCfg.byPwmOnoffhys = 0;
+            m_sMotorParamCfg.m_sRunCfg.byPwmOnoffhysClk = 0;
+            m_sMotorParamCfg.m_sRunCfg.fDqKp = float.Parse((string)FindResource("Cfg_RunDQKP"));
+            m_sMotorParamCfg.m_sRunCfg.fDqKi = float.Parse((string)FindResource("Cfg_RunDQKI"));
+            m_sMotorParamCfg.m_sRunCfg.fWKp = float.Parse((string)FindResource("Cfg_RunWKP"));
+            m_sMotorParamCfg.m_sRunCfg.fWKi = float.Parse((string)FindResource("Cfg_RunWKI"));
+
+            // 顺逆风处理参数
+            m_sMotorParamCfg.m_sWindHandleCfg.byRsdEn = 0;
+            m_sMotorParamCfg.m_sWindHandleCfg.byStaticSpeed = 8;
+            m_sMotorParamCfg.m_sWindHandleCfg.byRevBrakeSpeed = 80;
+            m_sMotorParamCfg.m_sWindHandleCfg.byForwardStaSpeed = 0;
+
+            // 保护参数
+            m_sMotorParamCfg.m_sProtectCfg.byFaultRecovTimes = 0;
+            m_sMotorParamCfg.m_sProtectCfg.byLock0 = 0;
+            m_sMotorParamCfg.m_sProtectCfg.byLock1 = 0;
+            m_sMotorParamCfg.m_sProtectCfg.byLock2 = 0;
+            m_sMotorParamCfg.m_sProtectCfg.byLossPhaseEn = 0;
+            m_sMotorParamCfg.m_sProtectCfg.byLockEmfThd = 3;
+            m_sMotorParamCfg.m_sProtectCfg.wLockMinSpeed = ushort.Parse((string)FindResource("Cfg_PtLockMinSpeed"));
+            m_sMotorParamCfg.m_sProtectCfg.wLocMaxSpeed = ushort.Parse((string)FindResource("Cfg_PtLockMaxSpeed"));
+            m_sMotorParamCfg.m_sProtectCfg.fLockEmf = 1.0f;
+            m_sMotorParamCfg.m_sProtectCfg.fLpNorhCurrent = float.Parse((string)FindResource("Cfg_PtLPNorhCurrent"));
+
+            // 其他参数
+            m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byPwmOffDis = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byPwmRevEn = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byQuickSta = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byCurveEnSpd = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byStartClk = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byFgDiv = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byFgMul = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byFgIdleSet = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byFgSet = 0;
+            m_sMotorParamCfg.m_sOhterCfg.byFgRd = 0;
+
+            // 扩展参数: VRefSel 0 is the 4.5 V reference
+            m_sMotorParamCfg.m_sExtendCfg.bySpeedVSet = 0;
+            m_sMotorParamCfg.m_sExtendCfg.byVRefSel = 0;
+            m_sMotorParamCfg.m_sExtendCfg.byFgTimeSel = 0;
+            m_sMotorParamCfg.m_sExtendCfg.wLimitSpeed = ushort.Parse((string)FindResource("Cfg_RunLimitSpeed"));
+
+            // 目标速度曲线: the previous mode matches the speed control mode above
+            m_sMotorParamCfg.m_sTargetSpdCurve.byPreCtrlMode = 2;
+            m_sMotorParamCfg.m_sTargetSpdCurve.byYMaxSel = 3;
+            m_sMotorParamCfg.m_sTargetSpdCurve.byPwmX98En = 0;
+            m_sMotorParamCfg.m_sTargetSpdCurve.byXON0 = byte.Parse((string)FindResource("Cfg_CurveCfgXON0Def"));
+            m_sMotorParamCfg.m_sTargetSpdCurve.byX_ON = byte.Parse((string)FindResource("Cfg_CurveCfgXONDef"));
+            m_sMotorParamCfg.m_sTargetSpdCurve.byY_ON = byte.Parse((string)FindResource("Cfg_CurveCfgYONDef"));
+            m_sMotorParamCfg.m_sTargetSpdCurve.byY_25 = byte.Parse((string)FindResource("Cfg_CurveCfgY25Def"));
+            m_sMotorParamCfg.m_sTargetSpdCurve.byY_50 = byte.Parse((string)FindResource("Cfg_CurveCfgY50Def"));
+            m_sMotorParamCfg.m_sTargetSpdCurve.byY_75 = byte.Parse((string)FindResource("Cfg_CurveCfgY75Def"));
+            m_sMotorParamCfg.m_sTargetSpdCurve.wMinSpeed = ushort.Parse((string)FindResource("Cfg_RunMinSpeed"));
+            m_sMotorParamCfg.m_sTargetSpdCurve.wMaxSpeed = ushort.Parse((string)FindResource("Cfg_RunMaxSpeed"));
+            m_sMotorParamCfg.m_sTargetSpdCurve.fMinCurrent = float.Parse((string)FindResource("Cfg_RunMinCurrent"));
+            m_sMotorParamCfg.m_sTargetSpdCurve.fMaxCurrent = float.Parse((string)FindResource("Cfg_RunMaxCurrent"));
+
+            // 用户状态信息: slave ID is hex text
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = Convert.ToByte((string)FindResource("Cfg_UserCfgSlvID"), 16);
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1 = 0;
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = byte.Parse((string)FindResource("Cfg_UserCfgSpdCtrlDef"));
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpiDebug = 0;
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.byMotorDir = 0;
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.byPwmEn = 0;
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.byFDS0 = 0;
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.byFDS1 = 0;
+
+            // 开关机测试参数: duties in percent, durations and detect times in seconds
+            m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn = 0;
+            m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty = 50;
+            m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration = 10;
+            m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty = 0;
+            m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration = 10;
+            m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt = 100;
+            m_sMotorParamCfg.m_sOnOffTestCfg.wExecutedCnt = 0;
+            m_sMotorParamCfg.m_sOnOffTestCfg.wPassCnt = 0;
+            m_sMotorParamCfg.m_sOnOffTestCfg.wFailCnt = 0;
+            m_sMotorParamCfg.m_sOnOffTestCfg.dTgtSpeed = 1000;
+            m_sMotorParamCfg.m_sOnOffTestCfg.dMinDetectTime = 0;
+            m_sMotorParamCfg.m_sOnOffTestCfg.dMaxDetectTime = 10;
+
+            // 特殊寄存器参数: as SpecialSettingWindow's defaults, all 0 except RSD brake enable
+            m_sMotorParamCfg.m_eSpecialRegCfg.byOcpSel = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.bySlpDis = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byOvpSel = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byTsdSel = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byDzSet = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byDpmDis = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byOvpDis = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byOcpDis = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byTsdDis = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byBootMod = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byUvloDis = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byIsdBrakeEn = 1;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byIdleBrakeEn = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byTSMin = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byRvsAlignEn = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byRvsCutSel = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byNewSingle = 0;
+            m_sMotorParamCfg.m_eSpecialRegCfg.byDigTst = 0;
+        }
 
         public int SaveSpecifyConfig(string filename)
         {
@@ -229,6 +386,26 @@ namespace IxbeZo
 
             return nRes;
         }
+        /// <summary>
+        /// Opens a .pfd file through commonConfigSetting and makes its parameter set
+        /// m_sMotorParamCfg. Non-zero on failure; the window then keeps the set it had.
+        /// </summary>
+        public int OpenSpecifyConfig(string filename)
+        {
+            int nRes = commonConfigSetting.OpenConfig(filename);
+            if (nRes == 0)
+                m_sMotorParamCfg = commonConfigSetting.m_sMotorParamCfg;
+            return nRes;
+        }
+
+        /// <summary>
+        /// Hands the window's parameter set to commonConfigSetting, which SaveSpecifyConfig saves.
+        /// </summary>
+        private void UpdateUIDataToUserCfg()
+        {
+            commonConfigSetting.m_sMotorParamCfg = m_sMotorParamCfg;
+        }
+
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             try

@@ -18,6 +18,8 @@ using NPOI.SS.UserModel;
 
 
 using Button = System.Windows.Controls.Button;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace IxbeZo
 {
@@ -26,14 +28,6 @@ namespace IxbeZo
     /// </summary>
     public partial class MainWindow : Window
     {
-        enum E_BtnOptType
-        {
-            eBtn_OPT_START = 0,
-            eBtn_OPT_STOP,
-            eBtn_OPT_ON_OFF_TEST,
-            eBtn_OPT_MAX,
-        };
-
         /// <summary>
         /// Runs one debug download: prepares parameters, rebuilds the status bar, then for each
         /// listed device reads calibration, writes the configuration, and starts the background

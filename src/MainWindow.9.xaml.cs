@@ -28,29 +28,6 @@ namespace IxbeZo
     /// </summary>
     public partial class MainWindow : Window
     {
-        private const int DBT_DEVICEARRIVAL = 0x8000; 
-
-        private DispatcherTimer Downloadtimer;
-        private DateTime dtBeginTime, dtEndTime;
-
-        public ParamStructureDef m_sMotorParamCfg { get; set; }
-        public ushort m_wTgtSrcVal;
-
-        private string m_strWriteBinFile;
-        private byte m_byWriteBufSrcMode;
-
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
-        public static extern void OutputDebugString(string message);
-
-        public byte[] m_byWEfuseBitArr = new byte[1024];
-        public byte[] m_byREfuseBitArr = new byte[1024];
-        public byte[] m_byAdminREfuseBitArr = new byte[1024];
-
-        DllDebuggerAPI.S_PreReg sPreReg;
-
-
-        private ushort m_wDownloadFlag = 0;
 
         #region usr click event....
 

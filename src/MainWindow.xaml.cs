@@ -158,7 +158,7 @@ namespace IxbeZo
         private float m_fHW_ADC_REF;
         #endregion
         private ParamStructureDef m_paramStructureDef = new ParamStructureDef();
-        private FileScriptParser m_fileScriptParser = new FileScriptParser();
+        private FileScriptParser commonConfigSetting = new FileScriptParser();
 
 
 

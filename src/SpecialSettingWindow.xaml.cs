@@ -1,4 +1,3 @@
-using OfflineMode;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -6,7 +5,6 @@ using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 using System.Xml.Serialization;
 using Microsoft.Win32;
-using CSUsbControl;
 
 namespace IxbeZo
 {

@@ -71,6 +71,13 @@ API(BOOL) DLL_GPLB32SetOptType(unsigned char byOptType, unsigned char byAccType)
 static int PassThrough(unsigned char write, S_PreReg *p)
 {
     unsigned int i, a = p->adwRegAdd[0];
+    /* Command 3 in mode (4, LBIC) asks the debugger for its status: the slave address last set
+       at register 0x36, and 0 for a bus that is not stuck. */
+    if (write == 3 && opt == 4 && acc == CMD_LBIC) {
+        p->adwRegVal[0] = reg[0x36];
+        p->adwRegVal[1] = 0;
+        return 0;
+    }
     if (acc == CMD_LBIC && (opt == CFG_WRITE || opt == CFG_ERASE || opt == CFG_BFLASH_READ || opt == CFG_CFLASH_READ)) {
         if (write && opt == CFG_ERASE)
             memset(mtp, 0, sizeof mtp);
