@@ -512,6 +512,7 @@ namespace IxbeZo
                 System.Windows.MessageBox.Show("please connect device...", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
                 return;
             }
+            m_eBtnOptType = E_BtnOptType.eBtn_OPT_DEBUG;
             nRes = ExecuteDebugOperation();
         }
         private void MenuStop_Click(object sender, RoutedEventArgs e)
@@ -521,6 +522,7 @@ namespace IxbeZo
                 System.Windows.MessageBox.Show("please connect device...", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
                 return;
             }
+            m_eBtnOptType = E_BtnOptType.eBtn_OPT_STOP;
             ExecuteStopOperation();
         }
         private void menuAbout_Click(object sender, RoutedEventArgs e)

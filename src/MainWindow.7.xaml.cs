@@ -343,7 +343,7 @@ namespace IxbeZo
                 Storyboard.SetTargetName(daStatusLed, StatusLed.Name);
                 Storyboard.SetTargetProperty(daStatusLed, new PropertyPath(UIElement.OpacityProperty));
 
-                myStaustStoryboard.Begin(commstatus, HandoffBehavior.SnapshotAndReplace, true);
+                myStaustStoryboard.Begin(StatusLed, HandoffBehavior.SnapshotAndReplace, true);
 
             }
 

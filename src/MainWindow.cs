@@ -473,7 +473,7 @@ namespace IxbeZo
                 {
                     if (m_byIsLoadDefault == 1)//run in form default data
                     {
-                        textBox_MinSpeed.Text = m_sMotorParamCfg.m_sTargetSpdCurve.wMinSpeed.ToString("0.000");
+                        textBox_MinSpeed.Text = m_sMotorParamCfg.m_sTargetSpdCurve.wMinSpeed.ToString();
                     }
                     else
                     {

@@ -3,7 +3,6 @@
    imports (__stdcall, UTF-16 strings) and simulates one debugger with one chip: 256 8-bit registers
    and 1024 MTP/e-fuse words, which change only when written. */
 #include <windows.h>
-#include <string.h>
 #include <wchar.h>
 
 #define MAX_REG_NUM 384
@@ -66,8 +65,9 @@ API(BOOL) DLL_GPLB32SetOptType(unsigned char byOptType, unsigned char byAccType)
 
 /* write 0 reads, anything else writes. In the MTP/e-fuse block modes (write, erase, boot and
    code flash read over LBIC) adwRegAdd[0] is the start word, adwRegVal[0] the count and the words
-   follow from adwRegVal[1]; an erase clears the whole MTP. In the other modes the struct holds
-   byRegisterNum register address/value pairs. Returns 0 for success. */
+   follow from adwRegVal[1]; an erase clears that many words, or the whole MTP for a count of 0.
+   In the other modes the struct holds byRegisterNum register address/value pairs. Returns 0 for
+   success. */
 static int PassThrough(unsigned char write, S_PreReg *p)
 {
     unsigned int i, a = p->adwRegAdd[0];
@@ -78,9 +78,15 @@ static int PassThrough(unsigned char write, S_PreReg *p)
         p->adwRegVal[1] = 0;
         return 0;
     }
+    /* Command 4 in mode (5, LBIC) clears the chip ID that the ID read finds at register 0x88. */
+    if (write == 4 && opt == CFG_BFLASH_READ && acc == CMD_LBIC) {
+        reg[0x88] = 0xFF;
+        return 0;
+    }
     if (acc == CMD_LBIC && (opt == CFG_WRITE || opt == CFG_ERASE || opt == CFG_BFLASH_READ || opt == CFG_CFLASH_READ)) {
         if (write && opt == CFG_ERASE)
-            memset(mtp, 0, sizeof mtp);
+            for (i = 0; i < (p->adwRegVal[0] ? p->adwRegVal[0] : sizeof mtp); i++)
+                mtp[(p->adwRegVal[0] ? a + i : i) & 1023] = 0;
         else
             for (i = 0; i < p->adwRegVal[0]; i++)
                 if (write) mtp[(a + i) & 1023] = p->adwRegVal[i + 1];
