@@ -29,12 +29,13 @@ BOOL WINAPI DllMain(HINSTANCE h, DWORD why, LPVOID r)
 {
     /* The boot block (words 0x000, backup 0x200) leaves the factory blank but with its CRC, one bit
        per word from word 88, low bit first: CRC-16 (0x1021, seed 0xFFFF) of 8 zero bytes. */
-    unsigned short crc = 0xFFFF;
-    for (int i = 0; i < 64; i++)
-        crc = (crc & 0x8000) ? (crc << 1) ^ 0x1021 : crc << 1;
-    if (why == DLL_PROCESS_ATTACH)
+    if (why == DLL_PROCESS_ATTACH) {
+        unsigned short crc = 0xFFFF;
+        for (int i = 0; i < 64; i++)
+            crc = (crc & 0x8000) ? (crc << 1) ^ 0x1021 : crc << 1;
         for (int i = 0; i < 16; i++)
             mtp[88 + i] = mtp[0x200 + 88 + i] = (crc >> i) & 1;
+    }
     return TRUE;
 }
 
