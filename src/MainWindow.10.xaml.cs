@@ -766,14 +766,7 @@ namespace IxbeZo
                                 {
                                     continue;
                                 }
-                                else
-                                {
-                                    this.PulloutUSBDevice(strPulloutDevSN);
-                                    m_DevList.RemoveAt(i32ChanIndex);
-                                }
-                            }
-                            else
-                            {
+
                                 this.PulloutUSBDevice(strPulloutDevSN);
                                 m_DevList.RemoveAt(i32ChanIndex);
 

@@ -472,11 +472,9 @@ namespace IxbeZo
             
             dtEndTime = DateTime.Now;
             TimeSpan ts = dtEndTime.Subtract(dtBeginTime);
-            string tt1 = ts.ToString();
 
-            // Keeps "hh:mm:ss.ff" from the TimeSpan text, for example "00:01:23.4567890" becomes
-            // "00:01:23.45".
-            string tt2 = tt1.Substring(0, 11);
+            // Shows the span as "hh:mm:ss.ff", for example "00:01:23.45".
+            string tt2 = ts.ToString(@"hh\:mm\:ss\.ff");
             if (e.Error != null)
             {
                 lblMessage.Content = "ERROR";

@@ -470,6 +470,9 @@ namespace IxbeZo
             textBox_StopDurationTime.Text = byTemp.ToString();
             ushort u16Temp = m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt;
             textBox_TotalOnOffCnt.Text = u16Temp.ToString();
+            bool bOnOffTestEn = m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn == 1;
+            checkBox_EnNewOnOffTest.IsChecked = bOnOffTestEn;
+            InitOnOffConfig(bOnOffTestEn);
 
             // The done and fail counters are not read from the configuration. They show 0 on every
             // display pass.

@@ -310,7 +310,7 @@ namespace IxbeZo
             m_sMotorParamCfg.m_sExtendCfg.byFgTimeSel = 0;
             m_sMotorParamCfg.m_sExtendCfg.wLimitSpeed = ushort.Parse((string)FindResource("Cfg_RunLimitSpeed"));
 
-            // 目标速度曲线: the previous mode matches the speed control mode above
+            // 目标速度曲线: the previous mode matches the control mode above (byControlMode = 2)
             m_sMotorParamCfg.m_sTargetSpdCurve.byPreCtrlMode = 2;
             m_sMotorParamCfg.m_sTargetSpdCurve.byYMaxSel = 3;
             m_sMotorParamCfg.m_sTargetSpdCurve.byPwmX98En = 0;

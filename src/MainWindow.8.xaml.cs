@@ -439,12 +439,9 @@ namespace IxbeZo
             dtEndTime = DateTime.Now;
 
             TimeSpan timeSpan = dtEndTime.Subtract(dtBeginTime);
-            String strtimeSpan = timeSpan.ToString();
 
-            // TimeSpan.ToString gives "hh:mm:ss" plus fractional digits, and the first 11
-            // characters keep two of them, for example "00:00:03.25". Runs of a day or more shift
-            // the layout.
-            String time = strtimeSpan.Substring(0, 11);
+            // Shows the span as "hh:mm:ss.ff", for example "00:00:03.25".
+            String time = timeSpan.ToString(@"hh\:mm\:ss\.ff");
 
             TextBlock statusDeviceTime = new TextBlock();
             statusDeviceTime.Text = time;

@@ -230,11 +230,9 @@ namespace IxbeZo
                 Thread.Sleep(10);
                 dtEndTime = DateTime.Now;
                 TimeSpan eTime = dtEndTime.Subtract(dtBeginTime);
-                string StrelapsTime = eTime.ToString();
 
-                // TimeSpan.ToString gives hh:mm:ss.fffffff; the first 11 characters keep two
-                // fractional digits. A span with a days part shifts this layout.
-                string strFull5Time = StrelapsTime.Substring(0, 11);
+                // Shows the span as hh:mm:ss.ff.
+                string strFull5Time = eTime.ToString(@"hh\:mm\:ss\.ff");
                 TextBlock tbeTime = new TextBlock();
                 tbeTime.Text = strFull5Time;
 

@@ -965,10 +965,8 @@ namespace IxbeZo
             dtEndTime = System.DateTime.Now;
 
             TimeSpan timeSpan = dtEndTime.Subtract(dtBeginTime);
-            string strTimeTimeString = timeSpan.ToString();
-            // Only the first 11 characters of the TimeSpan text are kept, which are hours through
-            // hundredths. For example, "00:00:01.23" is shown.
-            string strConvertTime = strTimeTimeString.Substring(0, 11);
+            // Shows hours through hundredths, for example "00:00:01.23".
+            string strConvertTime = timeSpan.ToString(@"hh\:mm\:ss\.ff");
 
             TextBlock textBlockElapsedValue = new TextBlock();
             textBlockElapsedValue.Text = strConvertTime;
