@@ -74,7 +74,7 @@ namespace IxbeZo
 
             int iRet = 0;
 
-            // Returns from here on skip RestoreReadThread, except the StopMotorFlow failure path.
+            // Every exit from here on calls RestoreReadThread, so background polling resumes.
             SurspendReadThread();
 
             iRet = StopMotorFlow();
@@ -164,6 +164,7 @@ namespace IxbeZo
             if (NVRCheckFlow() != 0)
             {
                 MessageBox.Show("BCFG / BCFG_BAK is broken!", "Warning");
+                RestoreReadThread();
                 return;
             }
 
@@ -191,6 +192,7 @@ namespace IxbeZo
             bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byGPLBType1_tmp, byGPLBType0_tmp);
             if (bRet == false)
             {
+                RestoreReadThread();
                 return;
             }
 
@@ -201,6 +203,7 @@ namespace IxbeZo
             if (0 != iRet)
             {
                 MessageBox.Show("read bflash Fail...");
+                RestoreReadThread();
                 return;
             }
             else
@@ -268,6 +271,7 @@ namespace IxbeZo
                 if (iRet != 0)
                 {
                     MessageBox.Show("chip erase flash Fail...");
+                    RestoreReadThread();
                     return;
                 }
 
@@ -303,8 +307,8 @@ namespace IxbeZo
 
                 DllDebuggerAPI.DLL_GPLB32SetOptType(byGPLBType1, byGPLBType0);
 
-                // Only the backup bflash at 512 is written here. The primary at 0x000 is not
-                // rewritten in this path.
+                // The backup bflash at 512 is written first, then the same words go to the primary
+                // at 0x000 that the erase above cleared.
                 sPreReg_temp.adwRegAdd[0] = wPageOffset; // 512
                 sPreReg_temp.adwRegVal[0] = wBFlashLength;
 
@@ -329,6 +333,18 @@ namespace IxbeZo
                 if (0 != iRet)
                 {
                     MessageBox.Show("write bkflash Fail...");
+                    RestoreReadThread();
+                    return;
+                }
+
+                sPreReg_temp.adwRegAdd[0] = wBFlashStartAddr;
+                sPreReg_temp.adwRegVal[0] = wBFlashLength;
+                iRet = DllDebuggerAPI.DLL_FT8215CmdPassThrough(1, ref sPreReg_temp);
+
+                if (0 != iRet)
+                {
+                    MessageBox.Show("write bflash Fail...");
+                    RestoreReadThread();
                     return;
                 }
             }
@@ -377,6 +393,7 @@ namespace IxbeZo
             if (0 != iRet)
             {
                 MessageBox.Show("write cflash Fail...");
+                RestoreReadThread();
                 return;
             }
 
@@ -412,6 +429,7 @@ namespace IxbeZo
             if (0 != iRet)
             {
                 MessageBox.Show("write ckflash Fail...");
+                RestoreReadThread();
                 return;
             }
 
@@ -464,6 +482,7 @@ namespace IxbeZo
             if (iRet != 0)
             {
                 MessageBox.Show("read efuse fail");
+                RestoreReadThread();
                 return;
             }
 
@@ -496,6 +515,7 @@ namespace IxbeZo
 
             m_dwTotalCnt = m_dwPassCnt + m_dwFailCnt;
             this.textBox_TotalCnt.Text = m_dwTotalCnt.ToString();
+            RestoreReadThread();
         }
         /// <summary>
         /// Checks the primary configuration block and, if it is bad, restores it from its backup at
@@ -518,7 +538,7 @@ namespace IxbeZo
             sLogPreReg.adwRegVal = new UInt32[384];
 
             // Returns 0 when the primary block's stored CRC matches its data, 2 when both primary
-            // and backup are bad, and otherwise the result of the repair.
+            // and backup are bad, and otherwise the result of the backup read or of the repair.
             e = CheckMtpCrc(byMode, ref wOldCrc, ref wNewCrc);  //check crc bkflash
             if (e == 0) // if crc is correct, no update
                 return 0;
@@ -536,7 +556,12 @@ namespace IxbeZo
             byMode = 2;
             // sLogPreReg keeps the backup bits in adwRegVal[1..]. WriteMTP only overwrites element
             // 0 and the address, so the same buffer can be written back as the primary.
-            ReadMTP(ref sLogPreReg, byMode);//read backup opt value
+            e = ReadMTP(ref sLogPreReg, byMode);//read backup opt value
+            if (e != 0) // a failed read leaves nothing to restore, so nothing is erased
+            {
+                LockSnEn(0);
+                return (e);
+            }
 
             //retry write opt to verify crc
             do

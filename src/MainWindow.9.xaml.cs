@@ -63,11 +63,12 @@ namespace IxbeZo
                 OutputDebugString("38");
 
                 // The background reader is paused and the motor stopped before the bus is used
-                // here; if stopping fails the method returns without resuming the reader.
+                // here; every exit after this resumes the reader.
                 SurspendReadThread();
                 iRet = StopMotorFlow();
                 if (0 != iRet)
                 {
+                    RestoreReadThread();
                     return;
                 }
                 ClearWriteEfuseStatus();
@@ -172,10 +173,11 @@ namespace IxbeZo
                 byMode1 = 5;
                 byte byMode2 = 5;
                 flag = DllDebuggerAPI.DLL_GPLB32SetOptType(byMode1, byMode2);
-                // Returns with the reader still paused and no message shown.
+                // Returns with no message shown.
                 if (!flag)
                 {
                     iRet = 2;
+                    RestoreReadThread();
                     return;
                 }
                 ushort wLength = 110;
@@ -188,6 +190,7 @@ namespace IxbeZo
                 if (0 != iRet)
                 {
                     MessageBox.Show("read bflash Fail...");
+                    RestoreReadThread();
                     return;
                 }
                 // Copies the 110 bytes read at address 0 into both offset 0 and offset 0x200 of
@@ -213,6 +216,7 @@ namespace IxbeZo
                 if (0 != iRet)
                 {
                     MessageBox.Show("read efuse fail");
+                    RestoreReadThread();
                     return;
                 }
                 //-------------UID CRC-----------------
@@ -220,6 +224,7 @@ namespace IxbeZo
                 if (0 != iRet)
                 {
                     m_wDownloadFlag = 2;
+                    RestoreReadThread();
                     return;
                 }
                 else
@@ -252,6 +257,7 @@ namespace IxbeZo
                 statusBar1.Items.Refresh();
                 #endregion
                 Thread.Sleep(100);
+                RestoreReadThread();
 
                 #endregion
             }
@@ -653,19 +659,18 @@ namespace IxbeZo
             {
                 if (bWriteFlag == true)
                 {
-                    // OpenOrCreate does not truncate, so a longer existing file keeps its trailing
-                    // bytes past 1024.
-                    FileStream fs = new FileStream(strUserFilePath, FileMode.OpenOrCreate);
-                    BinaryWriter ws = new BinaryWriter(fs);
-                    if (pbyDataBuf == null)
+                    // Create truncates an existing file, so it holds only the buffer written; the
+                    // using blocks close the file on every path.
+                    using (FileStream fs = new FileStream(strUserFilePath, FileMode.Create))
+                    using (BinaryWriter ws = new BinaryWriter(fs))
                     {
-                        MessageBox.Show("write buffer invalid.");
-                        return 1;
+                        if (pbyDataBuf == null)
+                        {
+                            MessageBox.Show("write buffer invalid.");
+                            return 1;
+                        }
+                        ws.Write(pbyDataBuf);
                     }
-                    ws.Write(pbyDataBuf);
-
-                    ws.Close();
-                    fs.Close();
 
                     iRet = 0;
                 }
