@@ -19,7 +19,8 @@ namespace IxbeZo
         /// Excel文件路径
         string fileName = null;
         /// <summary>
-        /// Both are replaced on every read or write call; fs stays open until Dispose.
+        /// Both are replaced on every read or write call; the stream of the previous call is
+        /// closed first, and the last one stays open until Dispose.
         /// </summary>
         NPOI.SS.UserModel.IWorkbook workbook = null;
         FileStream fs = null;
@@ -50,6 +51,7 @@ namespace IxbeZo
             {
                 // FileShare.ReadWrite lets the file be read while another program holds it open
                 // for writing.
+                if (fs != null) fs.Close();
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 // HSSFWorkbook handles the binary .xls format only.
                 workbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fs);
@@ -81,13 +83,14 @@ namespace IxbeZo
                     // and the method returns null.
                     if (isFirstRowColumn)
                     {
-                        // LastCellNum is one past the last cell index, hence <. Null header cells
-                        // are skipped, and a duplicate header name makes Add throw, so the read
-                        // returns null.
-                        for (j = firstRow.FirstCellNum; j < cellCount; ++j)
+                        // LastCellNum is one past the last cell index, hence <. Columns start at
+                        // the sheet's first column, and a missing header cell gets an unnamed
+                        // column (Column1, ...), so each column keeps its cell index. A duplicate
+                        // header name makes Add throw, so the read returns null.
+                        for (j = 0; j < cellCount; ++j)
                         {
                             NPOI.SS.UserModel.ICell cell = firstRow.GetCell(j);
-                            if (cell == null) continue;
+                            if (cell == null) { data.Columns.Add(); continue; }
 
                             string cellValue = cell.ToString();
                             if (cellValue == null) continue;
@@ -166,8 +169,9 @@ namespace IxbeZo
             NPOI.SS.UserModel.ISheet sheet = null;
 
             // Opened outside the try, so a failure to open the file throws to the caller instead
-            // of returning -1.
-            fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            // of returning -1. An existing file is emptied first.
+            if (fs != null) fs.Close();
+            fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
             // Always a new workbook; any sheets already in the file are not kept.
             workbook = new NPOI.HSSF.UserModel.HSSFWorkbook();
             try
@@ -243,6 +247,7 @@ namespace IxbeZo
 
             try
             {
+                if (fs != null) fs.Close();
                 fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
                 // An existing workbook is read only when appending to a non-empty file; otherwise
                 // the file gets a fresh workbook.
@@ -262,9 +267,8 @@ namespace IxbeZo
                     return -1;
                 }
 
-                // LastRowNum is 0 both for an empty sheet and for one holding only row 0, so that
-                // row is then rewritten. Otherwise writing continues after the last row.
-                if ( sheet.LastRowNum > 0 ) //sheet is NOT a empty
+                // A sheet holding any row, even only row 0, is continued after its last row.
+                if ( sheet.PhysicalNumberOfRows > 0 ) //sheet is NOT a empty
                     count = sheet.LastRowNum + 1;
                 else // sheet is a empty one.
                 {
@@ -320,11 +324,13 @@ namespace IxbeZo
                 }
 
                 // A stream that is no longer writable, for example one closed after reading, is
-                // reopened at position 0 before saving.
+                // reopened before saving. The file is emptied, so no bytes of a longer old
+                // workbook stay behind the new one.
                 if ( fs.CanWrite == false )
                 {
                     fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
                 }
+                fs.SetLength(0);
                 workbook.Write(fs);
 
                 // Returns the index of the next free row: an existing last row 9 plus 5 appended

@@ -79,9 +79,10 @@ namespace IxbeZo
 
         private void Application_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
-            // The path depends on the current directory. The log folder must already exist or
-            // StreamWriter throws. Entries are appended.
+            // The path depends on the current directory; the log folder is made when missing.
+            // Entries are appended.
             string datafilepath = System.Environment.CurrentDirectory + "\\log\\ErrInfo.log";
+            Directory.CreateDirectory(System.Environment.CurrentDirectory + "\\log");
             StreamWriter sw = new StreamWriter(datafilepath, true);
             sw.WriteLine("Time:" + DateTime.Now.ToString());
             sw.WriteLine(e.Exception.ToString());

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -40,7 +41,8 @@ namespace IxbeZo
             // The trimmed text is written back, so surrounding spaces are ignored and a
             // whitespace-only entry counts as empty.
             passwordBox_Super.Password = passwordBox_Super.Password.Trim();
-            string password = "fT8202";
+            // The password is a setting of the program's config file (App.config), not of the code.
+            string password = ConfigurationManager.AppSettings["SpecialPassword"];
             SpecialSettingWindow fSpecialSettingWindow;
             if (passwordBox_Super.Password.Length > 0)
             {

@@ -98,14 +98,15 @@ namespace IxbeZo
                         OutputDebugString("Off time start------");
                         dtLastTime = DateTime.Now;
                         // dtFinalTime is only recorded here. The off phase's length comes from
-                        // OnOffTimer.Interval, not from this value.
+                        // OnOffTimer.Interval, set to byStopDuration for the next tick.
                         dtFinalTime = dtLastTime.AddSeconds(m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration);
+                        OnOffTimer.Interval = TimeSpan.FromSeconds(m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration);
 
                         m_bStartFlag = false;
                      
                         // readTimer still running here means the start phase ended without
                         // readTimer_Tick reaching a verdict, so the last stored record is updated
-                        // with this end time and speed and appended again.
+                        // with this end time and speed, marked FAIL and appended again.
                         if (readTimer.IsEnabled)
                         {
                             readTimer.Stop();
@@ -123,6 +124,8 @@ namespace IxbeZo
                             m_OnOffTestRecordS.dtEndTime = dtLastTime;                 
                             m_OnOffTestRecordS.dCurSpeed = avgSpeed;
                             m_OnOffTestRecordS.dTimeInterval = Math.Round(tzSpan.TotalSeconds, 2);                     
+                            m_OnOffTestRecordS.strStatus = "FAIL";
+                            m_OnOffTestRecordS.byPassStatus = 0;
                             m_OnOffTestTotalList.Add(m_OnOffTestRecordS);
                         }
 
@@ -153,8 +156,7 @@ namespace IxbeZo
                         m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = byTmpDuty;
 
                         // The next tick, which starts the off phase, is due after byStartDuration
-                        // seconds. The interval is only set here, so the off phase runs on this
-                        // same interval.
+                        // seconds; the off phase sets its own interval.
                         OnOffTimer.Interval = TimeSpan.FromSeconds(m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration);
                         readTimer.IsEnabled = true;
                         readTimer.Start();

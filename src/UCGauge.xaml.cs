@@ -473,8 +473,9 @@ namespace IxbeZo
             maxValue = value;
             // Maps value to rotation angle: with max 100, value 50 gives 50/100 * 300 - 60 = 90,
             // straight up. Values are not clamped, so values outside 0..max rotate past the scale
-            // ends.
-            m_AngleNext[0] = (maxValue / m_LongPinMaxValue) * (m_MaxAngle - m_MinAngle) + m_MinAngle;
+            // ends. With no maximum yet (0, the parameterless constructor) the needle stays at the
+            // scale's start.
+            m_AngleNext[0] = (m_LongPinMaxValue == 0 ? 0 : maxValue / m_LongPinMaxValue) * (m_MaxAngle - m_MinAngle) + m_MinAngle;
 
             // Duration in ms equals degrees moved, so 0 to 90 takes 90 ms, and the needle starts
             // from the previous call's target angle. AccelerationRatio 1 makes it speed up the
