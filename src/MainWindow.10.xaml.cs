@@ -499,8 +499,8 @@ namespace IxbeZo
                 string strConf = Environment.CurrentDirectory + strConfigFile;
 
                 bool bRet = DllDebuggerAPI.DLL_GPL32DownloaderInitialize(strConfPath, strConf, pfnStatusCallback);
-                // Returns false only when the library initialisation reports failure. An exception
-                // shows the messages and then falls through to the final return.
+                // Returns false when the library initialisation reports failure. An exception
+                // shows the messages and also returns false.
                 if (!bRet)
                     return false;
 
@@ -510,6 +510,7 @@ namespace IxbeZo
             {
                 MessageBox.Show(ex.Message);
                 MessageBox.Show("load dll failed.");
+                return false;
             }
 
             return true;
@@ -651,7 +652,7 @@ namespace IxbeZo
                 {
                     // The device list is assumed to line up with the library's device indices.
                     // Busy entries are skipped so a running task is not replaced.
-                    if (m_DevList.Count > 0)
+                    if (i32Index < m_DevList.Count)
                     {
                         CDevListItemData cData = m_DevList.ElementAt(i32Index);
                         if (cData.DevWorkState != CDevListItemData.WORKER_STATE.WS_IDLE)
@@ -828,6 +829,7 @@ namespace IxbeZo
                             }
                         }
                     }
+                    arrPulloutDeviceSN.Clear();
 
                     // After any removal every device action is disabled, even if other adapters
                     // remain.

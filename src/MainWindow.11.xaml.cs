@@ -305,7 +305,7 @@ namespace IxbeZo
                         if (m_byCommunicationStatus == 1)           //通讯卡住
                         {
                             // On the second attempt, a rescan is tried. If the link is still stuck
-                            // after it, polling gives up with status 1.
+                            // after it, or on all three attempts, polling gives up with status 1.
                             if (iCnt == 1)
                             {
                                 bStatus = ScanI2CAddrDevID();
@@ -326,6 +326,8 @@ namespace IxbeZo
                         else
                           break;
                     }    
+                    if (m_byCommunicationStatus == 1)           // still stuck after three attempts
+                        bStatus = 1;
 
                     }
 
@@ -880,7 +882,10 @@ namespace IxbeZo
         private int RestoreReadThread()
         {
             if (m_wMotorFlag != 0)
+            {
                 DllDebuggerAPI._sTotalStepCnt = 1;
+                m_wMotorFlag = 0;
+            }
             return 0;
         }
 

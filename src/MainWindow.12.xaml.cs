@@ -129,8 +129,9 @@ namespace IxbeZo
                 RestoreReadThread();
 
                 // The monitored speed must be updated by the read thread, which is restored above;
-                // the loop has no timeout, so it spins for as long as the motor keeps reporting
-                // speed.
+                // the loop waits up to 250 polls of 20 ms (about 5 s) for zero speed, then returns 1
+                // with the read thread left as restored above.
+                int nWaitCnt = 0;
                 while (m_wRunningSpeed != 0)
                 {
                     System.Threading.Thread.Sleep(20);
@@ -142,6 +143,8 @@ namespace IxbeZo
                         System.Threading.Thread.Sleep(150);
                         break;
                     }
+                    if (++nWaitCnt >= 250)
+                        return (int)E_MstrRetTyp.E_RET_FAIL;
                 }
 
                 System.Threading.Thread.Sleep(50);
@@ -171,14 +174,16 @@ namespace IxbeZo
             const byte byDevCnt = 3;
 
             nRet = SetCurrentDevID();
+            if (nRet != 0)
+                return nRet;
 
             bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byI2cActionType, byI2cSlA);
 
             strSn = m_DevList.ElementAt(0).m_strDevSN;
 
             // Up to three status reads; on the second pass with communication status 1, the I2C
-            // address is rescanned, and a status of 1 after the scan ends the flow with nRet
-            // unchanged.
+            // address is rescanned, and a status of 1 after the scan, or on all three reads, ends
+            // the flow with 1.
             for (byCmdTimes = 0; byCmdTimes < byDevCnt; byCmdTimes++)
             {
                 nRet = DllDebuggerAPI.DLL_GPLB32DownloaderGetNandID((strSn), dwOutBuflen, ref sGetBuf, byDataLen);
@@ -202,7 +207,7 @@ namespace IxbeZo
                             }
                             if (m_byCommunicationStatus == 1)
                             {
-                                return nRet;
+                                return (int)E_MstrRetTyp.E_RET_FAIL;
                             }
                         }
                     }
@@ -214,9 +219,9 @@ namespace IxbeZo
                     }
                 }
             }
+            if (m_byCommunicationStatus == 1)
+                return (int)E_MstrRetTyp.E_RET_FAIL;
 
-            // If all three reads keep status 1 without an early return, the last buffer is still
-            // used here.
             m_byMotorStatus = sGetBuf.byStatusBuf[0];
             byCmdTimes = 0;
             // States 0, 7 and 8 let the operation go ahead without stopping anything.
@@ -227,7 +232,7 @@ namespace IxbeZo
             else if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd != 2)
             {
                 MessageBoxResult msgBoxRet = MessageBox.Show("Please stop motor first and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
-                return nRet;
+                return (int)E_MstrRetTyp.E_RET_FAIL;
             }
             else
             {
@@ -238,9 +243,8 @@ namespace IxbeZo
                         MessageBoxButton.OKCancel, MessageBoxImage.Warning, MessageBoxResult.OK);
                     if (msgBoxRet == MessageBoxResult.Cancel)
                     {
-                        // A cancel returns the current nRet, which can be 0, so callers cannot
-                        // tell a cancel from success by the return value.
-                        return nRet;
+                        // A cancel returns 1, so callers stop as they do on a failed stop.
+                        return (int)E_MstrRetTyp.E_RET_FAIL;
                     }
                 }
                 nRet = 0;
@@ -445,9 +449,9 @@ namespace IxbeZo
             m_sMotorParamCfg.m_sFocParamCfg.wFreqBase = UInt16.Parse(this.txtBlock_BaseFreq.Text);
             UInt16 wBaseFreq = m_sMotorParamCfg.m_sFocParamCfg.wFreqBase;
             byte byJiDuiShu = m_sMotorParamCfg.m_sMotorParamHwCfg.byJiDuiShu;
-            // Integer arithmetic is used until the final assignment, so the result is truncated,
-            // e.g. 60 * 1000 / 4 = 15000 rpm. Zero pole pairs throws DivideByZeroException.
-            float fBaseSpeed = (60 * wBaseFreq) / byJiDuiShu;
+            // Float arithmetic keeps the fraction, e.g. 60 * 1000 / 4 = 15000 rpm and 60 * 1000 / 7
+            // = 8571.43 rpm. Zero pole pairs gives infinity rather than an exception.
+            float fBaseSpeed = (60.0f * wBaseFreq) / byJiDuiShu;
             m_fMotorSpeedBase = fBaseSpeed;
 
 

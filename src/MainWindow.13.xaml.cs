@@ -139,13 +139,15 @@ namespace IxbeZo
             uint u32TargetCurrentHiPrecision = GetQFamatVal(fSTART_TARGET_CURR, 15);
             uint u32TargetCurrentLowPrecision = GetIValue(StartCurrent);
             // Bits 9–13 of the start current give a 5-bit gain. The low nibble goes into byte
-            // idx+8 and bit 4 goes into bit 0 of byte idx+9.
-            byte pqGain = (byte)((u32TargetCurrentLowPrecision >> 9) & 0x1f);
+            // idx+8 and bit 4 goes into bit 0 of byte idx+9. A current with higher bits set
+            // saturates to 0x1f.
+            uint u32PqGain = u32TargetCurrentLowPrecision >> 9;
 
-            if (pqGain > 0x1f)
+            if (u32PqGain > 0x1f)
             {
-                pqGain = 0x1f;
+                u32PqGain = 0x1f;
             }
+            byte pqGain = (byte)u32PqGain;
 
             byte byAlignDuty = m_sMotorParamCfg.m_sIpdAlignCfg.byAlignDuty;
             byte byAlignTime = m_sMotorParamCfg.m_sIpdAlignCfg.byAlignTime;
@@ -190,9 +192,9 @@ namespace IxbeZo
 
             byte byJiDuiShu = m_sMotorParamCfg.m_sMotorParamHwCfg.byJiDuiShu;
 
-            // This is integer arithmetic before the cast. For example, 1000 Hz with 4 pole pairs
-            // gives 15000 rpm. Zero pole pairs throws DivideByZeroException.
-            float fMotorSpeedBase = (float)(60 * wFreqBase / byJiDuiShu);
+            // Float arithmetic, as in CacluCurrenAndSpeedBase. For example, 1000 Hz with 4 pole
+            // pairs gives 15000 rpm and with 7 gives 8571.43. Zero pole pairs gives infinity.
+            float fMotorSpeedBase = (float)(60.0f * wFreqBase / byJiDuiShu);
             m_fMotorSpeedBase = fMotorSpeedBase;
 
             // The speed is normalized to the speed base in Q15. Bits 9 and up give steps of 1/64,
@@ -645,7 +647,7 @@ namespace IxbeZo
                 {
                     u16MaxSpeedData = 4095;
                 }
-                u16MinSpeedData = (ushort)(4094.0f * (float)(u32MinCurrent / 32767.0));
+                u16MinSpeedData = (ushort)(4095.0f * (float)(u32MinCurrent / 32767.0));
                 if (u16MinSpeedData > 2047)
                 {
                     u16MinSpeedData = 2047;
@@ -670,8 +672,13 @@ namespace IxbeZo
             // FDTY = Ratio x 4096/100
             float yDuty = 40.96f; 
             // The duty percent is converted to 12 bits and then left-aligned in 16 bits. For
-            // example, 50% gives 2048, then 0x8000, stored as 0x80 and 0x00.
+            // example, 50% gives 2048, then 0x8000, stored as 0x80 and 0x00. 100% gives 4096,
+            // which does not fit in 12 bits, so it is capped at 4095 (0xFFF0).
             ushort u16Duty = (ushort)(yDuty * bySpdCtrl) ;
+            if (u16Duty > 4095)
+            {
+                u16Duty = 4095;
+            }
             u16Duty <<= 4;
             m_byEfuseArr[idx + 34] = (byte)(u16Duty >> 8);
             m_byEfuseArr[idx + 35] = (byte)(u16Duty & 0xff);

@@ -228,8 +228,8 @@ namespace IxbeZo
                         fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - 100);
                     numDot = i + 1;
                 }
-                fOCDrawingElement8215.wStopVLow = wStopVRange;
-                fOCDrawingElement8215.wStopVRange = wStopVLow;
+                fOCDrawingElement8215.wStopVLow = wStopVLow;
+                fOCDrawingElement8215.wStopVRange = wStopVRange;
                 fOCDrawingElement8215.wStopVLowVRange = wLowVRange;
                 fOCDrawingElement8215.fStopSminDutyHyster = fVLowHyster;
                 // In speed mode this upper stop value is the fixed 110 %. The other modes derive
@@ -599,8 +599,8 @@ namespace IxbeZo
                     }
                 }
 
-                fOCDrawingElement8215.wStopVLow = wStopVRange;
-                fOCDrawingElement8215.wStopVRange = wStopVLow;
+                fOCDrawingElement8215.wStopVLow = wStopVLow;
+                fOCDrawingElement8215.wStopVRange = wStopVRange;
                 fOCDrawingElement8215.wStopVLowVRange = wLowVRange;
                 fOCDrawingElement8215.fStopSminDutyHyster = fVLowHyster;
 
@@ -961,8 +961,8 @@ namespace IxbeZo
                         }
                     }
                 }
-                fOCDrawingElement8215.wStopVLow = wStopVRange;
-                fOCDrawingElement8215.wStopVRange = wStopVLow;
+                fOCDrawingElement8215.wStopVLow = wStopVLow;
+                fOCDrawingElement8215.wStopVRange = wStopVRange;
                 fOCDrawingElement8215.wStopVLowVRange = wLowVRange;
                 fOCDrawingElement8215.fStopSminDutyHyster = fVLowHyster;
 

@@ -228,8 +228,7 @@ namespace IxbeZo
             CacluCurrenAndSpeedBase();
             int nCancel = 0;
             // The normal current limit is half the current base. For example, a base of 20.0 gives
-            // 10.0. Only the upper bound is tested here, and the 0.0 in the message is not
-            // checked.
+            // 10.0. Values outside 0.0 to this limit are rejected.
             float m_fNormalCur = m_fMotorCurrentBase / 2.0f;
 
             string m_strLPNorhCur = textBox_LPNorhCur.Text;
@@ -239,7 +238,7 @@ namespace IxbeZo
                 // Empty or non-numeric text throws here and gets the same message as a value above
                 // the bound.
                 float fTemp = float.Parse(m_strLPNorhCur);
-                bool bRetFloat = (fTemp <= m_fNormalCur);
+                bool bRetFloat = (fTemp >= (float)0.0) && (fTemp <= m_fNormalCur);
 
                 if (bRetFloat == false)
                 {

@@ -170,7 +170,8 @@ namespace IxbeZo
 
         /// <summary>
         /// Passing true makes the min/max fields and XON0 editable and locks the Y points. Passing
-        /// false does the reverse. Always returns 0.
+        /// false does the reverse, but Y25, Y50 and Y75 become editable only in duty mode with the
+        /// speed curve on. Always returns 0.
         /// </summary>
         private int HandleCurveCtrl(byte byCtrlMode,bool bEnabled)
         {
@@ -205,10 +206,12 @@ namespace IxbeZo
             }
             else
             {
-                bEnabled = !bEnabled;
+                bEnableTemp = true;
             }
 
-            // Y25, Y50 and Y75 take the opposite state of bEnableTemp, the same state as YON.
+            // Y25, Y50 and Y75 take the opposite state of bEnableTemp: the same state as YON in
+            // duty mode with the speed curve on, and locked otherwise, as the curve radio buttons
+            // do.
             label_Y25.IsEnabled = !bEnableTemp;
             slider_Y25.IsEnabled = !bEnableTemp;
             textBox_Y25.IsEnabled = !bEnableTemp;

@@ -486,6 +486,9 @@ namespace IxbeZo
                 ClearUIContent();
                 nRes = 0;
                 nRes = OpenSpecifyConfig(dlg.FileName);
+                // On failure the window keeps the set it had, and that set is shown again below.
+                if (nRes != 0)
+                    System.Windows.MessageBox.Show("open config file failed.");
                 UpdateUserConfigToUI();
                 checkBox_SimulateComm.IsChecked = false;
                 // The log checkbox is set from the flag read from the opened file.

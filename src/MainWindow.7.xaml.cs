@@ -119,6 +119,8 @@ namespace IxbeZo
                 dtBeginTime = System.DateTime.Now;
                 // The start time is taken per device just before its ID is selected.
                 i32Ret = SetCurrentDevID();
+                if (i32Ret != (int)E_MstrRetTyp.E_RET_SUCCESS)
+                    return i32Ret;
 
                 //配置裸烧工作模式
                 byte byDevIdx = 4;
@@ -131,10 +133,10 @@ namespace IxbeZo
                     return i32Ret;
                 }
                 sPreCcfgReg.byRegisterNum = 3;
-                for (i = 0; i < sPreCcfgReg.byRegisterNum; ++i)
+                for (int j = 0; j < sPreCcfgReg.byRegisterNum; ++j)
                 {
-                    sPreCcfgReg.adwRegAdd[i] = sPreReg.adwRegAdd[i];
-                    sPreCcfgReg.adwRegVal[i] = 0;
+                    sPreCcfgReg.adwRegAdd[j] = sPreReg.adwRegAdd[j];
+                    sPreCcfgReg.adwRegVal[j] = 0;
                 }
                 //读取校准参数
                 i32Ret = DllDebuggerAPI.DLL_FT8215CmdPassThrough(0, ref sPreCcfgReg);
@@ -168,8 +170,9 @@ namespace IxbeZo
 
                 // Writes the configuration up to three times. A status other than 0x01 ends the
                 // loop at once. A status of 0x01 on the second pass triggers an I2C address scan,
-                // and a second 0x01 after the scan ends the whole operation.
-                for (i = 0; i < 3; i++)
+                // and a second 0x01 after the scan, or 0x01 on all three passes, fails the whole
+                // operation.
+                for (int j = 0; j < 3; j++)
                 {
                     i32Ret = DllDebuggerAPI.DLL_FT8215CmdPassThrough(1, ref sPreReg);
                     // Comm status is ORed in so a board-side failure fails the step even when the
@@ -182,7 +185,7 @@ namespace IxbeZo
                     }
                     if (m_byCommunicationStatus == 0x01)
                     {
-                        if (i == 1)
+                        if (j == 1)
                         {
                             i32Ret = ScanI2CAddrDevID();
                             if (i32Ret != (int)E_MstrRetTyp.E_RET_SUCCESS)
@@ -192,13 +195,15 @@ namespace IxbeZo
                             }
                             if (m_byCommunicationStatus == 0x01)
                             {
-                                return i32Ret;
+                                return (int)E_MstrRetTyp.E_RET_FAIL;
                             }
                         }
                     }
                     else
                         break;
                 }
+                if (m_byCommunicationStatus == 0x01)
+                    return (int)E_MstrRetTyp.E_RET_FAIL;
 
                 ProgressBar progressBar1 = new ProgressBar();
                 // Index 6 is the progress bar because of the order items were added above: Device,
@@ -221,10 +226,10 @@ namespace IxbeZo
                 //configure word total = configure param + section header
                 sPreReg.byRegisterNum += sPreCcfgReg.byRegisterNum;
 
-                for (i = 0; i < sPreCcfgReg.byRegisterNum; ++i)
+                for (int j = 0; j < sPreCcfgReg.byRegisterNum; ++j)
                 {
-                    sPreCcfgReg.adwRegAdd[i] = sPreReg.adwRegAdd[35 + i];
-                    sPreCcfgReg.adwRegVal[i] = sPreReg.adwRegVal[35 + i];
+                    sPreCcfgReg.adwRegAdd[j] = sPreReg.adwRegAdd[35 + j];
+                    sPreCcfgReg.adwRegVal[j] = sPreReg.adwRegVal[35 + j];
                 }
 
                 // Operation type must be set before every pass-through that depends on it; the
@@ -284,6 +289,11 @@ namespace IxbeZo
                     bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byDevIdx, bySubIdx);
 
                     i32Ret = DllDebuggerAPI.DLL_FT8215CmdPassThrough(0, ref sPreCcfgReg);
+                    if ((bRet == false) || (i32Ret != (int)E_MstrRetTyp.E_RET_SUCCESS))
+                    {
+                        MessageBox.Show("clear override fail..");
+                        return (int)E_MstrRetTyp.E_RET_DEBUGGER_EXECUTE_FAIL;
+                    }
                     byTemp = (byte)sPreCcfgReg.adwRegVal[0];
                     // Keeps bits 1 to 7 of the value just read and clears only bit 0.
                     sPreCcfgReg.adwRegVal[0] = byTemp & 0xfeu;
@@ -311,6 +321,8 @@ namespace IxbeZo
                 // Step count is set to 1 before the worker starts; CancelBackWorker and the stop
                 // path reset it to 0.
                 DllDebuggerAPI._sTotalStepCnt = 1;
+                // Polling is resumed here, so the pause taken above is no longer pending.
+                m_wMotorFlag = 0;
                 #region BackGround Worker
                 // The worker and timer start only when the worker is idle, so a run already in
                 // progress is not restarted.
@@ -510,29 +522,39 @@ namespace IxbeZo
 
             m_eBtnOptType = E_BtnOptType.eBtn_OPT_ON_OFF_TEST;
 
-            string strTmp = textBox_StartDuty.Text;
-            // Convert.ToByte throws on non-numeric text or values above 255, and nothing here
-            // catches it. Valid inputs are 0 to 255.
-            byValue = Convert.ToByte(strTmp, 10);
-            m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty = byValue;
+            UInt16 usValue;
+            try
+            {
+                string strTmp = textBox_StartDuty.Text;
+                // Convert.ToByte throws on non-numeric text or values above 255; the test then does
+                // not start and the on/off fields come back. Valid inputs are 0 to 255.
+                byValue = Convert.ToByte(strTmp, 10);
+                m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty = byValue;
 
-            strTmp = textBox_StopDuty.Text;
-            byValue = Convert.ToByte(strTmp, 10);
-            m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty = byValue;
+                strTmp = textBox_StopDuty.Text;
+                byValue = Convert.ToByte(strTmp, 10);
+                m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty = byValue;
 
-            strTmp = textBox_StartDurationTime.Text;
-            byValue = Convert.ToByte(strTmp, 10);
-            m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration = byValue;
+                strTmp = textBox_StartDurationTime.Text;
+                byValue = Convert.ToByte(strTmp, 10);
+                m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration = byValue;
 
-            strTmp = textBox_StopDurationTime.Text;
-            byValue = Convert.ToByte(strTmp, 10);
-            m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration = byValue;
+                strTmp = textBox_StopDurationTime.Text;
+                byValue = Convert.ToByte(strTmp, 10);
+                m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration = byValue;
 
-            strTmp = textBox_TotalOnOffCnt.Text;
-            // The total count must fit in UInt16 (0 to 65535). The executed and fail counters
-            // restart at 0 for each test.
-            UInt16 usValue = Convert.ToUInt16(strTmp, 10);
-            m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt = usValue;
+                strTmp = textBox_TotalOnOffCnt.Text;
+                // The total count must fit in UInt16 (0 to 65535). The executed and fail counters
+                // restart at 0 for each test.
+                usValue = Convert.ToUInt16(strTmp, 10);
+                m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt = usValue;
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("invalid value, please input decimal integers: duty and duration between 0 and 255, total count between 0 and 65535.");
+                HandleOnoffDisplay(true);
+                return;
+            }
             m_sMotorParamCfg.m_sOnOffTestCfg.wExecutedCnt = 0;
             m_sMotorParamCfg.m_sOnOffTestCfg.wFailCnt = 0;
 

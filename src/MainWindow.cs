@@ -47,8 +47,12 @@ namespace IxbeZo
                 {
                     // In duty mode, x maps from 55 to 0% and 433 to 100%. For example, 244 gives
                     // (244 - 55) / 378 * 100 = 50. Pixels from 50 to 54 give a small negative
-                    // value, and the cast to ushort below wraps it.
+                    // value, which is clamped to 0 so that the cast to ushort below cannot wrap.
                     dbMouseX = (dbMouseX - 55) / 378 * 100;
+                    if (dbMouseX < 0)
+                    {
+                        dbMouseX = 0;
+                    }
 
                     // y
                     if (dbMouseY < 35)
@@ -413,9 +417,9 @@ namespace IxbeZo
                 try
                 {
                     // Text that is empty or not a number throws and takes the same error path as
-                    // an out-of-range value. Negative input is not rejected here.
+                    // an out-of-range value, negative input included.
                     fValue = (float)Single.Parse(strValue);
-                    if (fValue > fCur)
+                    if (fValue < 0.0 || fValue > fCur)
                     {
                         MessageBox.Show("invalid value, please input float data between 0.0 and " + fCur.ToString());
                         iResut = 1;
@@ -553,7 +557,7 @@ namespace IxbeZo
                 try
                 {
                     fValue = (float)Single.Parse(strValue);
-                    if (fValue > fCur)
+                    if (fValue < 0.0 || fValue > fCur)
                     {
                         MessageBox.Show("invalid value, please input float data between 0.0 and " + fCur.ToString());
                         iResut = 1;
@@ -822,6 +826,7 @@ namespace IxbeZo
             {
                 //EEPROM operation fail message
                 stateRs = 2;
+                RestoreReadThread();
                 return (stateRs);
             }
 
@@ -861,6 +866,7 @@ namespace IxbeZo
                         stateRs = ScanI2CAddrDevID();
                         if (stateRs != 0)
                         {
+                            RestoreReadThread();
                             MessageBox.Show("usb communication fail.");
                             return (stateRs);
                         }
@@ -868,7 +874,8 @@ namespace IxbeZo
                         {
                             if (m_byCommunicationStatus == 1)
                             {
-                                return (stateRs);
+                                RestoreReadThread();
+                                return (m_byCommunicationStatus);
                             }
                         }
                     }
@@ -879,6 +886,11 @@ namespace IxbeZo
                     // out.
                     break;
                 }
+            }
+            if (m_byCommunicationStatus == 1)
+            {
+                RestoreReadThread();
+                return (m_byCommunicationStatus);
             }
 
             uint adwRub = 0;
@@ -940,12 +952,16 @@ namespace IxbeZo
             if (!DllDebuggerAPI.DLL_GPLB32SetOptType(4, 19))
             {
                 stateRs = 2;
+                RestoreReadThread();
                 return (stateRs);
             }
             stateRs = DllDebuggerAPI.DLL_GPLB32CmdPassThrough(0, ref sPreCcfgReg);
 
             if (stateRs != 0)
+            {
+                RestoreReadThread();
                 return (stateRs);
+            }
 
             adwRub = 0;
             for (int i = 0; i < sPreCcfgReg.byRegisterNum; i++)
