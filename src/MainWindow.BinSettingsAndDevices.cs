@@ -82,7 +82,7 @@ namespace IxbeZo
 
             // The bit buffer holds one bit per byte. Configuration bits start at offset 128, and a
             // second copy starts at 640.
-            byte wEfuseD256Len = 128;
+            byte wEfuseBlk1Start = 128;
             // The 16 CRC bits go at 128 + 352 = 480 through 495. This is bit position 352 of the
             // 384-bit block, right after the 32 × 8 = 256 data bits and their fields.
             ushort wI2CRegBitStAdd = 352; // >> 7 = 2
@@ -95,28 +95,28 @@ namespace IxbeZo
             {
                 // The CRC is stored least-significant bit first: bit i of wCRCRet goes to index
                 // 480 + i.
-                m_byWEfuseBitArr[wEfuseD256Len + wI2CRegBitStAdd + i] = (byte)((wCRCRet >> i) & 0x01);
+                m_byWEfuseBitArr[wEfuseBlk1Start + wI2CRegBitStAdd + i] = (byte)((wCRCRet >> i) & 0x01);
             }
 
-            ushort wBits2Start = 374;
+            ushort wBlockLen = 374;
             // ECC bits are computed from position 374 after the CRC bits are in place, so the ECC
             // also covers the CRC.
-            calcECC(m_byWEfuseBitArr, wBits2Start);
+            calcECC(m_byWEfuseBitArr, wBlockLen);
             ushort wBits4ECCCRC = 0;
             // This CRC over the first copy is only an intermediate value. It becomes the seed for
             // the CRC over the second copy.
-            wBits4ECCCRC = crc16(m_byWEfuseBitArr, wEfuseD256Len, wBits2Start, wDefaultCRC);
+            wBits4ECCCRC = crc16(m_byWEfuseBitArr, wEfuseBlk1Start, wBlockLen, wDefaultCRC);
 
-            ushort wEfuseD512Len = 640;
+            ushort wEfuseBlk2Start = 640;
             // All 384 bits (data, CRC and ECC) are copied so that block 640..1023 mirrors block
             // 128..511.
             for (i = 0; i < 384; i++)
             {
-                m_byWEfuseBitArr[wEfuseD512Len + i] = m_byWEfuseBitArr[wEfuseD256Len + i];
+                m_byWEfuseBitArr[wEfuseBlk2Start + i] = m_byWEfuseBitArr[wEfuseBlk1Start + i];
             }
             // Seeding with the first block's CRC chains both copies into one checksum. This is the
             // value shown to the user.
-            wBits4ECCCRC = crc16(m_byWEfuseBitArr, wEfuseD512Len, wBits2Start, wBits4ECCCRC);
+            wBits4ECCCRC = crc16(m_byWEfuseBitArr, wEfuseBlk2Start, wBlockLen, wBits4ECCCRC);
 
             wCRCRet = wBits4ECCCRC;
 
@@ -126,18 +126,18 @@ namespace IxbeZo
             if (strSrcText.Length > 0)
                 label_SrcCrc.Content = strNewCRC;
 
-            bool bTestOnly = true;
+            bool bWriteFlag = true;
             string strFile = m_strWriteBinFile;
-            // bTestOnly is passed as true. A non-zero result leaves the I2C address label
+            // bWriteFlag is passed as true. A non-zero result leaves the I2C address label
             // unchanged and the timer stopped.
-            nReturnValue = WriteEfuse2Bin(bTestOnly, m_byWEfuseBitArr, strFile);
+            nReturnValue = WriteEfuse2Bin(bWriteFlag, m_byWEfuseBitArr, strFile);
 
             if (nReturnValue != 0)
             {
                 return;
             }
 
-            byte preRegI2CBufStaAdd = wEfuseD256Len;
+            byte preRegI2CBufStaAdd = wEfuseBlk1Start;
             // The address is rebuilt from bits 1..7 of the first configuration byte; bit 0 is left
             // out. For example, bits 1 and 3 set gives 0x0A.
             byte i2cAddW = (byte)(((m_byWEfuseBitArr[preRegI2CBufStaAdd + 7] << 7) + (m_byWEfuseBitArr[preRegI2CBufStaAdd + 6] << 6) + (m_byWEfuseBitArr[preRegI2CBufStaAdd + 5] << 5) + (m_byWEfuseBitArr[preRegI2CBufStaAdd + 4] << 4) +
@@ -286,13 +286,13 @@ namespace IxbeZo
             HandleTxtBlkCurveDisplay(textBlock_Y75, wData, 100, 127);
         }
 
-        private int HandleTxtBlkCurveDisplay(TextBlock txbBlk, ushort wWOutMaxVal, ushort wFactor1, ushort wFactor2)
+        private int HandleTxtBlkCurveDisplay(TextBlock txbBlk, ushort wSliderVal, ushort wFactor1, ushort wFactor2)
         {
             // wFactor2 is the divisor and wFactor1 the full-scale value. They are converted to
             // float first so the division is not done in integers; otherwise 25/32 would give 0.
-            float fFactor1 = wFactor2;
-            float fFactor2 = (float)(wFactor1 / fFactor1);
-            float fdecimalNum = (float)(fFactor2 * wWOutMaxVal);
+            float fDivisor = wFactor2;
+            float fScale = (float)(wFactor1 / fDivisor);
+            float fdecimalNum = (float)(fScale * wSliderVal);
 
             txbBlk.Text = String.Format("{0:F3}", fdecimalNum);
 
@@ -539,7 +539,7 @@ namespace IxbeZo
 
                     OutputDebugString(nPara.ToString());
 
-                    i32Flag = 0;
+                    i32DevChangeFlag = 0;
                     switch (nPara)
                     {
                         case 0x8000:  //device plugged
@@ -550,13 +550,13 @@ namespace IxbeZo
                                 // an adapter.
                                 if (drvStr.DriveType == DriveType.Removable)
                                 {
-                                    i32Flag = 1;
+                                    i32DevChangeFlag = 1;
                                     break;
                                 }
                             }
                             break;
                         case 0x8004:  //device pulled out
-                            i32Flag = 2;
+                            i32DevChangeFlag = 2;
                             break;
                         default:
                             break;
@@ -570,14 +570,14 @@ namespace IxbeZo
                     // adapter present counts as plug-in; none counts as removal.
                     int i32DevCount = DllDebuggerAPI.DLL_GPL32DownloaderGetDeviceCount();
                     if (i32DevCount > 0)
-                        i32Flag = 1;
+                        i32DevChangeFlag = 1;
                     else
-                        i32Flag = 2;
+                        i32DevChangeFlag = 2;
 
                     this.EnumDevice();
                     // The flag is reset so that a direct call to EnumDevice outside this hook
                     // takes neither the plug-in nor the pull-out branch.
-                    i32Flag = 0;
+                    i32DevChangeFlag = 0;
                 }
             }
             catch (Exception ex)
@@ -603,13 +603,13 @@ namespace IxbeZo
 
             int i32DevCountOLD = arrDeviceSN.Count();
             // On plug-in, once one serial is tracked, no more devices are added.
-            if (i32Flag == 1)
+            if (i32DevChangeFlag == 1)
             {
                 if (i32DevCountOLD > 0)
                     return true;
             }
 
-            if (i32Flag == 2)
+            if (i32DevChangeFlag == 2)
             {
                 // On removal with nothing tracked, there is nothing to clean up.
                 if (i32DevCountOLD <= 0)
@@ -645,7 +645,7 @@ namespace IxbeZo
                 }
             }
 
-            if (i32Flag == 1)
+            if (i32DevChangeFlag == 1)
             {
                 //插入设备
                 for (int i32Index = 0; i32Index < i32DevCount; i32Index++)
@@ -746,7 +746,7 @@ namespace IxbeZo
                 }
             }
 
-            if (i32Flag == 2)
+            if (i32DevChangeFlag == 2)
             {
                 //拔出设备
                 if (arrPulloutDeviceSN.Count > 0)
@@ -834,7 +834,7 @@ namespace IxbeZo
                     // After any removal every device action is disabled, even if other adapters
                     // remain.
                     this.btnDebug.IsEnabled = false;
-                    btnStartBw.IsEnabled = false;
+                    btnStop.IsEnabled = false;
                     btn_ReadID.IsEnabled = false;
                     btn_WriteID.IsEnabled = false;
                     btn_OnOffTest.IsEnabled = false;

@@ -36,7 +36,7 @@ namespace IxbeZo
         /// Appends fault names to the caller's builder without clearing it, so the caller decides
         /// what text comes before them. Always returns true.
         /// </summary>
-        private bool GetFaultStringByIndex(StringBuilder strBuildTmp, byte byIndex)
+        private bool GetFaultStringByIndex(StringBuilder strBuildTmp, byte byFaultStatus)
         {
             string strStatus = strBuildTmp.ToString();
 
@@ -46,14 +46,14 @@ namespace IxbeZo
             // not stay red. A zero byte returns here with every lamp gray and the builder
             // unchanged.
             InitStautsDisplay();
-            if (byIndex == 0)
+            if (byFaultStatus == 0)
                 return true;
             // Only bits 0 to 5 of the fault byte are checked; bits 6 and 7 are ignored. Example:
             // 0x05 sets bits 0 and 2, appends "StallOVOL" with no separator, and turns the Stall
             // and over-voltage lamps red.
             for (nIndex = 0; nIndex < 6; nIndex++)
             {
-                byMask = (byte)(byIndex & (1 << nIndex));
+                byMask = (byte)(byFaultStatus & (1 << nIndex));
                 if (byMask > 0)
                 {
                     switch (nIndex)
@@ -423,7 +423,7 @@ namespace IxbeZo
                     UpdateUIDataToUserCfg();
                     // The stored log flag mirrors the log checkbox at save time.
                     commonConfigSetting.m_byLogEn = 0;
-                    if (checkBox_SimulateComm.IsChecked == true)
+                    if (checkBox_LogEn.IsChecked == true)
                     {
                         commonConfigSetting.m_byLogEn = 1;
                     }
@@ -490,11 +490,11 @@ namespace IxbeZo
                 if (nRes != 0)
                     System.Windows.MessageBox.Show("open config file failed.");
                 UpdateUserConfigToUI();
-                checkBox_SimulateComm.IsChecked = false;
+                checkBox_LogEn.IsChecked = false;
                 // The log checkbox is set from the flag read from the opened file.
                 if (commonConfigSetting.m_byLogEn == 1)
                 {
-                    checkBox_SimulateComm.IsChecked = true;
+                    checkBox_LogEn.IsChecked = true;
                 }
             }
         }
@@ -520,7 +520,7 @@ namespace IxbeZo
         }
         private void MenuStop_Click(object sender, RoutedEventArgs e)
         {
-            if (!btnStartBw.IsEnabled)
+            if (!btnStop.IsEnabled)
             {
                 System.Windows.MessageBox.Show("please connect device...", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
                 return;
@@ -543,7 +543,7 @@ namespace IxbeZo
             ConverUIToParam();
 
             commonConfigSetting.m_byLogEn = 0;
-            if (checkBox_SimulateComm.IsChecked == true)
+            if (checkBox_LogEn.IsChecked == true)
             {
                 commonConfigSetting.m_byLogEn = 1;
             }
@@ -561,13 +561,13 @@ namespace IxbeZo
             if (m_isWindowClosing)
                 return;
             int nRes = 0;
-            string strPath = textBox_SlvID.Text;
+            string strSlvId = textBox_SlvID.Text;
             try
             {
                 // Base-16 parsing also accepts a leading "0x". Values 0x80 to 0xFF parse but are
                 // rejected below. Non-hex text or values above 0xFF throw and take the same
                 // message path.
-                byte byRetValue = System.Convert.ToByte(strPath, 16);
+                byte byRetValue = System.Convert.ToByte(strSlvId, 16);
                 if (byRetValue > 127)
                 {
                     System.Windows.MessageBox.Show("invalid value, please input hex format integer between 0x00 and 0x7F.");
@@ -612,7 +612,7 @@ namespace IxbeZo
             if (nRes == 0)
             {
                 m_byDebugFlag = 1;
-                if (checkBox_SimulateComm.IsChecked == true)
+                if (checkBox_LogEn.IsChecked == true)
                 {
                     LogWriteDataToTxt();
                 }

@@ -63,9 +63,9 @@ namespace IxbeZo
             float fVStopRPM;
             string formatFVStopRPM;
             float fDuty100 = 100;
-            float fDutySel_YMax;
-            float fMinSpeed;
-            float fMaxSpeed;
+            float fCurSel_YMax;
+            float fCurStep;
+            float fCurTop;
             float fYMaxVal;
             ushort wYMaxVal1;
             ushort wSpdSel_YMax;
@@ -84,10 +84,10 @@ namespace IxbeZo
             // Current-mode level at the 98 % point: 1.1 * fMaxCurrent - byYMaxSel * 0.025 *
             // fMaxCurrent. Example: fMaxCurrent = 10 and byYMaxSel = 8 give 11 - 2 = 9.
             fYMaxVal = (float)(fMaxCurrent * 0.025);
-            fDutySel_YMax = (float)(byYMaxSel * fYMaxVal);
-            fMinSpeed = (float)(fMaxCurrent * 0.10);
-            fMaxSpeed = (float)(fMaxCurrent + fMinSpeed);
-            fDutySel_YMax = (float)(fMaxSpeed - fDutySel_YMax);
+            fCurSel_YMax = (float)(byYMaxSel * fYMaxVal);
+            fCurStep = (float)(fMaxCurrent * 0.10);
+            fCurTop = (float)(fMaxCurrent + fCurStep);
+            fCurSel_YMax = (float)(fCurTop - fCurSel_YMax);
 
             // Other-mode level at the 98 % point, in whole numbers. Each ushort cast truncates.
             // Example: wMaxSpeed = 3200 and byYMaxSel = 8 give step 50 (3200/64) and top 3400
@@ -284,14 +284,14 @@ namespace IxbeZo
                                 fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - 98);
 
                             // With the speed curve enabled, the level at 98-100 % is the derived
-                            // fDutySel_YMax instead of fMaxCurrent, so it changes with byYMaxSel.
-                            fOCDrawingElement8215.m_fTableCurvesRPM[5] = fDutySel_YMax;
+                            // fCurSel_YMax instead of fMaxCurrent, so it changes with byYMaxSel.
+                            fOCDrawingElement8215.m_fTableCurvesRPM[5] = fCurSel_YMax;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[5] = 98;
                             else
                                 fOCDrawingElement8215.m_fTableCurveDuty[5] = (float)(fDuty100 - 98);
 
-                            fOCDrawingElement8215.m_fTableCurvesRPM[6] = fDutySel_YMax;
+                            fOCDrawingElement8215.m_fTableCurvesRPM[6] = fCurSel_YMax;
                             // When reversed, the 100 % point is written directly as 0, which is
                             // the same as 100 - 100.
                             if (pwmRevEn == 0)
@@ -338,13 +338,13 @@ namespace IxbeZo
                             else
                                 fOCDrawingElement8215.m_fTableCurveDuty[5] = (float)(fDuty100 - 98);
 
-                            fOCDrawingElement8215.m_fTableCurvesRPM[6] = fDutySel_YMax;
+                            fOCDrawingElement8215.m_fTableCurvesRPM[6] = fCurSel_YMax;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[6] = 98;
                             else
                                 fOCDrawingElement8215.m_fTableCurveDuty[6] = (float)(fDuty100 - 98);
 
-                            fOCDrawingElement8215.m_fTableCurvesRPM[7] = fDutySel_YMax;
+                            fOCDrawingElement8215.m_fTableCurvesRPM[7] = fCurSel_YMax;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[7] = 100;
                             else

@@ -389,7 +389,7 @@ namespace IxbeZo
         /// </summary>
         private int CheckSpeedMinValidationNew()
         {
-            byte CTRL_SPEED_MODE = m_sMotorParamCfg.m_sStartCfg.byControlMode;//control mode, 0:duty 1:current 2:speed
+            byte byCtrlMode = m_sMotorParamCfg.m_sStartCfg.byControlMode;//control mode, 0:duty 1:current 2:speed
 
             // The bases are zeroed before recalculation, so the limit always reflects the current
             // motor settings rather than an earlier result.
@@ -406,11 +406,11 @@ namespace IxbeZo
             uint wSped = (uint)(m_fMotorSpeedBase / 2.0f);
             string strValue = textBox_MinSpeed.Text;
 
-            if (CTRL_SPEED_MODE == 0)
+            if (byCtrlMode == 0)
             {
                 // do not check min speed.
             }
-            else if (CTRL_SPEED_MODE == 1)//current control mode
+            else if (byCtrlMode == 1)//current control mode
             {
                 float fValue = 0;
 
@@ -450,7 +450,7 @@ namespace IxbeZo
                     m_sMotorParamCfg.m_sTargetSpdCurve.fMinCurrent = fValue;
                 }
             }
-            else if (CTRL_SPEED_MODE == 2)//speed mode
+            else if (byCtrlMode == 2)//speed mode
             {
                 ushort wValue = 0;
 
@@ -488,7 +488,7 @@ namespace IxbeZo
                 {
                     m_sMotorParamCfg.m_sTargetSpdCurve.wMinSpeed = wValue;
                 }
-            }//end if (CTRL_SPEED_MODE == 2)//speed mode
+            }//end if (byCtrlMode == 2)//speed mode
 
             return (iResut);
         }
@@ -532,7 +532,7 @@ namespace IxbeZo
         /// </summary>
         private int CheckSpeedMaxValidationNew()
         {
-            byte CTRL_SPEED_MODE = m_sMotorParamCfg.m_sStartCfg.byControlMode;//control mode, 0:duty 1:current 2:speed
+            byte byCtrlMode = m_sMotorParamCfg.m_sStartCfg.byControlMode;//control mode, 0:duty 1:current 2:speed
 
             m_fMotorVoltageBase = 0;
             m_fMotorCurrentBase = 0;
@@ -546,11 +546,11 @@ namespace IxbeZo
             uint wSped = (uint)m_fMotorSpeedBase;
             string strValue = textBox_MaxSpeed.Text;
 
-            if (CTRL_SPEED_MODE == 0)
+            if (byCtrlMode == 0)
             {
                 // do not check max speed.
             }
-            else if (CTRL_SPEED_MODE == 1)//current control mode
+            else if (byCtrlMode == 1)//current control mode
             {
                 float fValue = 0;
 
@@ -588,7 +588,7 @@ namespace IxbeZo
                     m_sMotorParamCfg.m_sTargetSpdCurve.fMaxCurrent = fValue;
                 }
             }
-            else if (CTRL_SPEED_MODE == 2)
+            else if (byCtrlMode == 2)
             {
                 ushort wValue = 0;
 
@@ -623,7 +623,7 @@ namespace IxbeZo
                 {
                     m_sMotorParamCfg.m_sTargetSpdCurve.wMaxSpeed = wValue;
                 }
-            }//end if (CTRL_SPEED_MODE == 2)//speed mode
+            }//end if (byCtrlMode == 2)//speed mode
             return (iResut);
         }
 
@@ -762,17 +762,17 @@ namespace IxbeZo
             statusBar1.Items.Add(textBlockDeviceID);
 
             //adding elapsed time
-            TextBlock textBlockSpeed = new TextBlock();
-            textBlockSpeed.Text = "Elaps Time:";
-            textBlockSpeed.Width = 80;
-            statusBar1.Items.Add(textBlockSpeed);
+            TextBlock textBlockElapsedLabel = new TextBlock();
+            textBlockElapsedLabel.Text = "Elaps Time:";
+            textBlockElapsedLabel.Width = 80;
+            statusBar1.Items.Add(textBlockElapsedLabel);
 
             //adding field 
-            TextBlock textBlockSpeedValue = new TextBlock();
-            textBlockSpeedValue.Text = "00:00:00";
-            textBlockSpeedValue.Width = 80;
+            TextBlock textBlockElapsedTime = new TextBlock();
+            textBlockElapsedTime.Text = "00:00:00";
+            textBlockElapsedTime.Width = 80;
 
-            statusBar1.Items.Add(textBlockSpeedValue);
+            statusBar1.Items.Add(textBlockElapsedTime);
 
             //adding the flag field
             Ellipse flagCommClone = new Ellipse();
@@ -893,7 +893,7 @@ namespace IxbeZo
                 return (m_byCommunicationStatus);
             }
 
-            uint adwRub = 0;
+            uint dwRegAdd = 0;
 
             sPreReg.byRegisterNum = 35;
 
@@ -902,12 +902,12 @@ namespace IxbeZo
             {
                 if (i <= 34)
                 {
-                    adwRub = (byte)sPreReg.adwRegAdd[i];
+                    dwRegAdd = (byte)sPreReg.adwRegAdd[i];
                     m_byREfuseArr[i] = (byte)sPreReg.adwRegVal[i];
                 }
                 else
                 {
-                    adwRub = (byte)sPreReg.adwRegAdd[i];
+                    dwRegAdd = (byte)sPreReg.adwRegAdd[i];
                     m_byREfuseArr[i] = (byte)sPreReg.adwRegVal[i];
                 }
             }
@@ -963,15 +963,15 @@ namespace IxbeZo
                 return (stateRs);
             }
 
-            adwRub = 0;
+            dwRegAdd = 0;
             for (int i = 0; i < sPreCcfgReg.byRegisterNum; i++)
             {
-                adwRub = (byte)sPreCcfgReg.adwRegAdd[i];
+                dwRegAdd = (byte)sPreCcfgReg.adwRegAdd[i];
                 // The config values are stored after the 35 fuse values, both in the array and in
                 // sPreReg, so the two sets share one index space.
                 m_byREfuseArr[35 + i] = (byte)sPreCcfgReg.adwRegVal[i];
 
-                sPreReg.adwRegAdd[35 + i] = adwRub;
+                sPreReg.adwRegAdd[35 + i] = dwRegAdd;
                 sPreReg.adwRegVal[35 + i] = (byte)sPreCcfgReg.adwRegVal[i];
             }
 
@@ -1021,14 +1021,14 @@ namespace IxbeZo
         private void textBox_EBw_LostFocus(object sender, RoutedEventArgs e)
         {
             int iState = 0;
-            string strValueCommSpeed = textBox_EBw.Text;
+            string strValue = textBox_EBw.Text;
 
             //check the input valid
             try
             {
                 // Input above 65535 or below 0 throws in the parse. Values from 32769 to 65535 are
                 // caught by the explicit limit of 0x8000 = 32768.
-                ushort wValue = ushort.Parse(strValueCommSpeed);
+                ushort wValue = ushort.Parse(strValue);
                 if (wValue > 0x8000)
                 {
                     MessageBox.Show("invalid value, please input decimal integer between 0 and 32768.");
@@ -1057,14 +1057,14 @@ namespace IxbeZo
         private void textBox_AtoBw_LostFocus(object sender, RoutedEventArgs e)
         {
             int iState = 0;
-            string strValueCommSpeed = textBox_AtoBw.Text;
+            string strValue = textBox_AtoBw.Text;
 
             //check the input valid
             try
             {
                 // Because this is a byte parse, anything above 255 or below 0 throws. The explicit
                 // limit then narrows the accepted range to 0 through 200.
-                byte wValue = byte.Parse(strValueCommSpeed);
+                byte wValue = byte.Parse(strValue);
 
                 if (wValue > 200)
                 {

@@ -123,9 +123,9 @@ namespace IxbeZo
                     return i32Ret;
 
                 //配置裸烧工作模式
-                byte byDevIdx = 4;
-                byte bySubIdx = 19;
-                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byDevIdx, bySubIdx);
+                byte byOptType = 4;
+                byte byAccType = 19;
+                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byAccType);
                 //bRet false means fail to execute command
                 if (bRet == false)
                 {
@@ -234,9 +234,9 @@ namespace IxbeZo
 
                 // Operation type must be set before every pass-through that depends on it; the
                 // earlier setting (4, 19) was for the calibration read and first write.
-                byDevIdx = 0x01;
-                bySubIdx = 0x02;
-                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byDevIdx, bySubIdx);
+                byOptType = 0x01;
+                byAccType = 0x02;
+                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byAccType);
                 //bRet false means fail to execute command
                 if (bRet == false)
                 {
@@ -284,9 +284,9 @@ namespace IxbeZo
                     sPreCcfgReg.adwRegVal[0] = 0;
                     byTemp = 0;
 
-                    byDevIdx = 0x01;
-                    bySubIdx = 0x02;
-                    bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byDevIdx, bySubIdx);
+                    byOptType = 0x01;
+                    byAccType = 0x02;
+                    bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byAccType);
 
                     i32Ret = DllDebuggerAPI.DLL_FT8215CmdPassThrough(0, ref sPreCcfgReg);
                     if ((bRet == false) || (i32Ret != (int)E_MstrRetTyp.E_RET_SUCCESS))
@@ -379,11 +379,11 @@ namespace IxbeZo
         { 
             BackgroundWorker worker = sender as BackgroundWorker;
 
-            e.Result = ComputeFibonacci(worker, e);
+            e.Result = PollDeviceStatus(worker, e);
         }
 
         //Stop and Run switch.
-        private void btnStartBw_Click(object sender, RoutedEventArgs e)
+        private void btnStop_Click(object sender, RoutedEventArgs e)
         {
             m_eBtnOptType = E_BtnOptType.eBtn_OPT_STOP;
             ExecuteStopOperation();
@@ -417,7 +417,7 @@ namespace IxbeZo
             {
                 btn_OnOffTest.IsEnabled = !bRet;
                 btnDebug.IsEnabled = bRet;
-                btnStartBw.IsEnabled = bRet;
+                btnStop.IsEnabled = bRet;
 
             }
             m_bCanceled = true;
@@ -457,13 +457,13 @@ namespace IxbeZo
             {
                 btn_OnOffTest.IsEnabled = true;
                 btnDebug.IsEnabled = false;
-                btnStartBw.IsEnabled = false;
+                btnStop.IsEnabled = false;
             }
             else
             {
                 btn_OnOffTest.IsEnabled = false;
                 btnDebug.IsEnabled = m_bFindDev;
-                btnStartBw.IsEnabled = m_bFindDev;
+                btnStop.IsEnabled = m_bFindDev;
 
             }
 
@@ -489,7 +489,7 @@ namespace IxbeZo
             if (byOnOffTestEn == 1)
             {
                 {
-                    btnStartBw.IsEnabled = !bCtrlShow;
+                    btnStop.IsEnabled = !bCtrlShow;
                     btnDebug.IsEnabled = bCtrlShow;
                 }
             }
@@ -563,19 +563,18 @@ namespace IxbeZo
             usValue = m_sMotorParamCfg.m_sOnOffTestCfg.wFailCnt;
             textBox_FailCnt.Text = usValue.ToString();
 
-            // Despite the names, these hold the start and stop durations in seconds, so each timer
-            // period ranges from 0 to 255 s.
-            byte byStartDuty = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration;
-            byte byStopDuty = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration;
-            OnTimer.Interval = TimeSpan.FromSeconds(byStartDuty);
-            OffTimer.Interval = TimeSpan.FromSeconds(byStopDuty);
+            // The start and stop durations in seconds, so each timer period ranges from 0 to 255 s.
+            byte byStartDuration = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration;
+            byte byStopDuration = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration;
+            OnTimer.Interval = TimeSpan.FromSeconds(byStartDuration);
+            OffTimer.Interval = TimeSpan.FromSeconds(byStopDuration);
 
             int i32RetFirst = 0;
             //先运行电机起来
             byValue = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty;
             m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = byValue;
             i32RetFirst = ExecuteDebugOperation();
-            if (checkBox_SimulateComm.IsChecked == true)
+            if (checkBox_LogEn.IsChecked == true)
             {
                 LogWriteDataToTxt();
             }

@@ -71,13 +71,13 @@ namespace IxbeZo
             float fAmpGain = GetAmpGain(byFanDaBeiShu);
            
             //Rshunt
-            float fSampResult = m_sMotorParamCfg.m_sMotorParamHwCfg.fCaiYangDDianZu;
+            float fShuntRes = m_sMotorParamCfg.m_sMotorParamHwCfg.fCaiYangDDianZu;
             // Current that reaches the ADC reference. With a 5 V reference, a gain of 8 and a 0.1
             // Ω shunt, this is 6.25 A. A zero shunt or gain makes it infinite and corrupts every
             // later gain.
-            float p_rtoi_gain = fADC_REF / fAmpGain / fSampResult;
+            float p_rtoi_gain = fADC_REF / fAmpGain / fShuntRes;
 
-            m_fHW_RSHUNT = fSampResult;
+            m_fHW_RSHUNT = fShuntRes;
             m_fHW_AMPGAIN = fAmpGain;
             m_fHW_ADC_REF = fADC_REF;
 
@@ -135,7 +135,7 @@ namespace IxbeZo
             float StartCurrent = m_sMotorParamCfg.m_sStartCfg.fStartCurrent;
             // The start current is scaled against half the reference. For example, 1 A × 0.1 Ω × 8
             // / 2.5 = 0.32.
-            float fSTART_TARGET_CURR = StartCurrent * fSampResult * fAmpGain / (fADC_REF / 2.0f);
+            float fSTART_TARGET_CURR = StartCurrent * fShuntRes * fAmpGain / (fADC_REF / 2.0f);
             uint u32TargetCurrentHiPrecision = GetQFamatVal(fSTART_TARGET_CURR, 15);
             uint u32TargetCurrentLowPrecision = GetIValue(StartCurrent);
             // Bits 9–13 of the start current give a 5-bit gain. The low nibble goes into byte
@@ -257,10 +257,10 @@ namespace IxbeZo
             uint targetK1 = 0;
             float motorLs = m_sMotorParamCfg.m_sMotorParamHwCfg.fDianGan;
             float motorRs = m_sMotorParamCfg.m_sMotorParamHwCfg.fDianZu;
-            float motorlLsTemp = 4e-05f;
-            // The fixed step motorlLsTemp is shared by K1, K2, K3 and the ATO Ki. Changing it
+            float motorTs = 4e-05f;
+            // The fixed step motorTs is shared by K1, K2, K3 and the ATO Ki. Changing it
             // changes all four gains.
-            float fKTemp = (float)(motorLs / (motorLs + motorRs * motorlLsTemp));
+            float fKTemp = (float)(motorLs / (motorLs + motorRs * motorTs));
             targetK1 = GetQFamatVal(fKTemp, 15);
             // Small gains are raised to 16 instead of failing, so only the upper limit can reject
             // the configuration.
@@ -279,7 +279,7 @@ namespace IxbeZo
             targetK1 = (byte)(targetK1 >> 8);
             //k2
             uint targetK2 = 0;
-            float fKTemp2 = (float)(motorlLsTemp / (motorLs + motorRs * motorlLsTemp) * (pt_vs_max / p_rtoi_gain));
+            float fKTemp2 = (float)(motorTs / (motorLs + motorRs * motorTs) * (pt_vs_max / p_rtoi_gain));
             targetK2 = GetQFamatVal(fKTemp2, 13);
             if (targetK2 < 16)
             {
@@ -298,7 +298,7 @@ namespace IxbeZo
             uint targetK3 = 0;
             float fFanDianDongShi = m_sMotorParamCfg.m_sMotorParamHwCfg.fFanDianDongShi;
             float BackEmfV = (float)((fMotorSpeedBase * fFanDianDongShi) / 1000.0);
-            float fKTemp3 = (float)(motorlLsTemp / (motorLs + motorRs * motorlLsTemp) * (BackEmfV / p_rtoi_gain));
+            float fKTemp3 = (float)(motorTs / (motorLs + motorRs * motorTs) * (BackEmfV / p_rtoi_gain));
             targetK3 = GetQFamatVal(fKTemp3, 15);
             if (targetK3 < 16)
             {
@@ -490,7 +490,7 @@ namespace IxbeZo
 
             // Ki grows with the square of the bandwidth and uses the same step and float code as
             // the bandwidth byte.
-            float fAtoKi = cst_2PI * fAtoBw * fAtoBw * motorlLsTemp / (wFreqBase);
+            float fAtoKi = cst_2PI * fAtoBw * fAtoBw * motorTs / (wFreqBase);
             uint u32AtoKi = GetQFamatVal(fAtoKi, 15);
             byte u8AtoKi = 0;
             if (u32AtoKi < 1)
@@ -524,7 +524,7 @@ namespace IxbeZo
             float dminus = (float)((10.68141450881958 * wEbw * motorLs - motorRs) * p_rtoi_gain / pt_vs_max);
             // Both observer terms are Q11 and use the same 8-bit float code as the ATO values.
             uint udminus = GetQFamatVal(dminus, 11);
-            float for_q = (float)(cst_2PI * wEbw * cst_2PI * wEbw * motorLs * motorlLsTemp * p_rtoi_gain / pt_vs_max);
+            float for_q = (float)(cst_2PI * wEbw * cst_2PI * wEbw * motorLs * motorTs * p_rtoi_gain / pt_vs_max);
             uint uforq = GetQFamatVal(for_q, 11);
             byte ubDminus = 0;
             byte ubFor_q = 0;
@@ -771,10 +771,10 @@ namespace IxbeZo
 
         private void UpdateCnt()
         {
-            ushort p = m_sMotorParamCfg.m_sOnOffTestCfg.wExecutedCnt;
+            ushort wExecutedCnt = m_sMotorParamCfg.m_sOnOffTestCfg.wExecutedCnt;
             // On the last cycle or at the end of the test, this restores the controls and sends
             // the configured stop duty once.
-            if ((p == m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt) || (m_bFinishedTest))
+            if ((wExecutedCnt == m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt) || (m_bFinishedTest))
             {
                 bool op = true;
                 HandleOnoffDisplay(op);
@@ -784,7 +784,7 @@ namespace IxbeZo
                 int i = ExecuteDebugOperation();
             }
 
-            textBox_DoneCnt.Text = p.ToString();
+            textBox_DoneCnt.Text = wExecutedCnt.ToString();
         }
         private void timer_OnTick(object sender, EventArgs e)
         {

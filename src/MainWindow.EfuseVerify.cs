@@ -157,8 +157,8 @@ namespace IxbeZo
                 #region read efuse
 
                 byte byMode1 = 2;       //current mode
-                byte byLen = 1;           //pre-read
-                bool flag = DllDebuggerAPI.DLL_GPLB32SetOptType(byLen, byMode1);
+                byte byOptType = 1;           //pre-read
+                bool flag = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byMode1);
 
                 //-----------special for determining what mode flashMtp is operating on--------------
                 sSrcPreReg.byRegisterNum = 1;
@@ -528,8 +528,8 @@ namespace IxbeZo
         private int DoOpenOperation(string strTmp)
         {
             ushort i16TargetCRC = 0;
-            int byLdLength = 128;
-            int byBkLength = 640;           
+            int iLdStart = 128;
+            int iBkStart = 640;           
             ushort wCodeLength = 374;
             ushort wEdge = 65535;
             byte byDebugStyle = 7;     //writing mode
@@ -552,10 +552,10 @@ namespace IxbeZo
                     // The source checksum covers bytes 128..501 and then 640..1013 (374 each),
                     // seeded with 0xFFFF and chained; HandleVerifyFlow must read and hash exactly
                     // these ranges in this order for the two values to be comparable.
-                    i16TargetCRC = crc16(m_byREfuseBitArr, (ushort)byLdLength, wCodeLength, wEdge);
-                    i16TargetCRC = crc16(m_byREfuseBitArr, (ushort)byBkLength, wCodeLength, i16TargetCRC);
+                    i16TargetCRC = crc16(m_byREfuseBitArr, (ushort)iLdStart, wCodeLength, wEdge);
+                    i16TargetCRC = crc16(m_byREfuseBitArr, (ushort)iBkStart, wCodeLength, i16TargetCRC);
 
-                    ushort wtmp = (ushort)byLdLength;
+                    ushort wtmp = (ushort)iLdStart;
                     // Bytes 129..135 of the image each carry one bit, weighted 2^1..2^7; byte 128
                     // is left out, and the result is shifted right by one, giving a 7-bit bus
                     // address. Example: only byte 135 set to 1 gives 0x80, shown as 0x40. Bytes

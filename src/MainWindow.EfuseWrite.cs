@@ -436,7 +436,7 @@ namespace IxbeZo
 
             Thread.Sleep(10);
 
-            if (checkBox_SimulateComm.IsChecked == true)
+            if (checkBox_LogEn.IsChecked == true)
             {
                 // R / DOWNLOAD RREG
                 sPreRReg.byRegisterNum = 40;
@@ -692,20 +692,20 @@ namespace IxbeZo
         public int Bit2ByteMTP(byte[] byBitBuf, byte[] byByteBuf, byte byMode)
         {
             //datatype
-            int e = 0, i, j;
+            int iByteCnt = 0, i, j;
 
             if ((byMode == 1) || (byMode == 3))
-                e = 32;
+                iByteCnt = 32;
             else
-                e = 8;
+                iByteCnt = 8;
 
             // The reallocated array is local to this method, so a caller that passes a short
             // buffer gets none of the computed bytes back. GetMtpCrc always passes one of the
             // exact size.
-            if (byByteBuf.Length < e)
-                byByteBuf = new byte[e];
+            if (byByteBuf.Length < iByteCnt)
+                byByteBuf = new byte[iByteCnt];
 
-            for (i = 0; i < e; i++)// (8 or 32) bytes
+            for (i = 0; i < iByteCnt; i++)// (8 or 32) bytes
             {
                 byByteBuf[i] = 0;
                 for (j = 0; j < 8; j++)
@@ -790,7 +790,7 @@ namespace IxbeZo
             int e = 0; // byMode: 0-bkflash, 1-ckflash, 2-bbakflash, 3-cbakflash
 
             //datatype
-            ushort wWriteBufStartAddr = 0x00, wWriteBufReadDataSize = 0x00;
+            ushort wWriteBufStartAddr = 0x00, wWriteBufDataSize = 0x00;
             bool dllb32Ret;
 
             byte GPLBType1;
@@ -806,19 +806,19 @@ namespace IxbeZo
             {
                 case 0:
                     wWriteBufStartAddr = 0x000;
-                    wWriteBufReadDataSize = 0x6E;
+                    wWriteBufDataSize = 0x6E;
                     break;
                 case 1:
                     wWriteBufStartAddr = 0x80;
-                    wWriteBufReadDataSize = 0x176;
+                    wWriteBufDataSize = 0x176;
                     break;
                 case 2:
                     wWriteBufStartAddr = 0x200;
-                    wWriteBufReadDataSize = 0x6E;
+                    wWriteBufDataSize = 0x6E;
                     break;
                 case 3:
                     wWriteBufStartAddr = 0x280;
-                    wWriteBufReadDataSize = 0x176;
+                    wWriteBufDataSize = 0x176;
                     break;
             }
             // Resets the register count, because the same buffer may arrive from a read with a
@@ -826,7 +826,7 @@ namespace IxbeZo
             sLogPreReg.byRegisterNum = 1;
 
             sLogPreReg.adwRegAdd[0] = wWriteBufStartAddr;
-            sLogPreReg.adwRegVal[0] = wWriteBufReadDataSize;
+            sLogPreReg.adwRegVal[0] = wWriteBufDataSize;
             e = DllDebuggerAPI.DLL_FT8215CmdPassThrough(1, ref sLogPreReg);
             if (e != 0)
             {
@@ -951,13 +951,13 @@ namespace IxbeZo
             return 0;
         }
 
-        private int Byte2Bit(ushort wBitNum, byte[] byDataBuf)
+        private int Byte2Bit(ushort wByteNum, byte[] byDataBuf)
         {
             //datatype
             int i, j;
 
             //channel
-            for (i = 0; i < wBitNum; i++)
+            for (i = 0; i < wByteNum; i++)
             {
                 for (j = 0; j < 8; j++)
                 {

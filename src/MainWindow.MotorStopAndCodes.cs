@@ -57,7 +57,7 @@ namespace IxbeZo
             int nRet = 0;
 
             this.btnDebug.Visibility = System.Windows.Visibility.Visible;
-            this.btnStartBw.Visibility = System.Windows.Visibility.Visible;
+            this.btnStop.Visibility = System.Windows.Visibility.Visible;
             this.textBox_SlvID.IsEnabled = true;
             this.textBox_UID1.IsEnabled = true;
             // Write is enabled only when read is enabled, so the write button follows the read
@@ -71,7 +71,7 @@ namespace IxbeZo
             if (byTabIndex == 4)
             {
                 this.btnDebug.Visibility = System.Windows.Visibility.Hidden;
-                this.btnStartBw.Visibility = System.Windows.Visibility.Hidden;
+                this.btnStop.Visibility = System.Windows.Visibility.Hidden;
                 this.textBox_SlvID.IsEnabled = false;
                 this.textBox_UID1.IsEnabled = false;
                 this.btn_WriteID.IsEnabled = false;
@@ -87,7 +87,7 @@ namespace IxbeZo
             int nRet = 0;
             DllDebuggerAPI.S_PreReg sPreReg;
             bool bRet = false;
-            byte byDevMaxCnt;
+            byte byAccType;
             byte byFormatCnt;
 
             // Only acts while the monitored speed is nonzero; a stopped motor returns 0 with no
@@ -108,10 +108,10 @@ namespace IxbeZo
                 sPreReg.adwRegVal[1] = 0;
 
                 byFormatCnt = 1;
-                byDevMaxCnt = 2;
+                byAccType = 2;
                 // Returns 2 when the operation type cannot be set, before any register is written
                 // or the read thread is touched.
-                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byFormatCnt, byDevMaxCnt);
+                bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byFormatCnt, byAccType);
                 if (!bRet)
                 {
                     nRet = 2;
@@ -171,7 +171,7 @@ namespace IxbeZo
             UInt32 dwOutBuflen = byPageDataNumMin;
             string strSn;
             byCmdTimes = 0;
-            const byte byDevCnt = 3;
+            const byte byMaxReadTimes = 3;
 
             nRet = SetCurrentDevID();
             if (nRet != 0)
@@ -184,7 +184,7 @@ namespace IxbeZo
             // Up to three status reads; on the second pass with communication status 1, the I2C
             // address is rescanned, and a status of 1 after the scan, or on all three reads, ends
             // the flow with 1.
-            for (byCmdTimes = 0; byCmdTimes < byDevCnt; byCmdTimes++)
+            for (byCmdTimes = 0; byCmdTimes < byMaxReadTimes; byCmdTimes++)
             {
                 nRet = DllDebuggerAPI.DLL_GPLB32DownloaderGetNandID((strSn), dwOutBuflen, ref sGetBuf, byDataLen);
                 nRet = GetCommStatus();
@@ -363,66 +363,66 @@ namespace IxbeZo
             return ret;
         }
 
-        private UInt16 GetFreqBaseIdx(UInt16 wFreqBaseIdx)
+        private UInt16 GetFreqBaseIdx(UInt16 wFreqBase)
         {
             // Frequencies not in the table give 11, the same index as 1600.
-            UInt16 wFreqBase = 11;
+            UInt16 wFreqBaseIdx = 11;
 
-            switch (wFreqBaseIdx)
+            switch (wFreqBase)
             {
                 case 100:
-                    wFreqBase = 0;
+                    wFreqBaseIdx = 0;
                     break;
                 case 160:
-                    wFreqBase = 1;
+                    wFreqBaseIdx = 1;
                     break;
                 case 200:
-                    wFreqBase = 2;
+                    wFreqBaseIdx = 2;
                     break;
                 case 250:
-                    wFreqBase = 3;
+                    wFreqBaseIdx = 3;
                     break;
                 case 320:
-                    wFreqBase = 4;
+                    wFreqBaseIdx = 4;
                     break;
                 case 400:
-                    wFreqBase = 5;
+                    wFreqBaseIdx = 5;
                     break;
                 case 500:
-                    wFreqBase = 6;
+                    wFreqBaseIdx = 6;
                     break;
                 case 640:
-                    wFreqBase = 7;
+                    wFreqBaseIdx = 7;
                     break;
                 case 800:
-                    wFreqBase = 8;
+                    wFreqBaseIdx = 8;
                     break;
                 case 1000:
-                    wFreqBase = 9;
+                    wFreqBaseIdx = 9;
                     break;
                 case 1280:
-                    wFreqBase = 10;
+                    wFreqBaseIdx = 10;
                     break;
                 case 1600:
-                    wFreqBase = 11;
+                    wFreqBaseIdx = 11;
                     break;
                 case 2000:
-                    wFreqBase = 12;
+                    wFreqBaseIdx = 12;
                     break;
                 case 2560:
-                    wFreqBase = 13;
+                    wFreqBaseIdx = 13;
                     break;
                 case 3200:
-                    wFreqBase = 14;
+                    wFreqBaseIdx = 14;
                     break;
                 case 4000:
-                    wFreqBase = 15;
+                    wFreqBaseIdx = 15;
                     break;
                 default:
                     break;
             }
 
-            return wFreqBase;
+            return wFreqBaseIdx;
         }
 
         //caculate current and speed base

@@ -52,7 +52,7 @@ namespace IxbeZo
         private void OnOffTimer_Tick(object sender, EventArgs e)
         {
             int nResult;
-            int nTickInterval = 0;
+            int nPhase = 0;
             DateTime dtLastTime;
             TimeSpan tzSpan;
 
@@ -89,9 +89,9 @@ namespace IxbeZo
 
             // OnOffTimer alternates phases: when a start phase is running (m_bStartFlag set), this
             // tick begins the off phase (case 0); otherwise it begins a new start phase (case 1).
-            nTickInterval = m_bStartFlag ? 0 : 1;
+            nPhase = m_bStartFlag ? 0 : 1;
 
-            switch (nTickInterval)
+            switch (nPhase)
             {
                 case 0:
                     {

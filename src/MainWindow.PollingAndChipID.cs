@@ -167,52 +167,51 @@ namespace IxbeZo
                 m_ucGauge.SetValue(dwMotorSpdSampleVal);                               //显示电机速度量表
 
                 //显示寄存器
-                string strDateTime;
+                string strHex;
                 // All register values are shown as four-digit hex, for example 4660 becomes
                 // 0x1234.
-                strDateTime = string.Format("0x{0:X4}", m_wTheta);
-                textBox_THETA.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wOmega);
-                textBox_OMEGA.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wUDCVal);
-                textBox_UDC.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wIPDPositionVal);
-                textBox_IPDPOSITION.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wWOUTVal);
-                textBox_WOUT.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wUQVal);
-                textBox_UQ.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wUDVal);
-                textBox_UD.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wIA_MaxVal);
-                textBox_IA_MAX.Text = strDateTime;
+                strHex = string.Format("0x{0:X4}", m_wTheta);
+                textBox_THETA.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wOmega);
+                textBox_OMEGA.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wUDCVal);
+                textBox_UDC.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wIPDPositionVal);
+                textBox_IPDPOSITION.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wWOUTVal);
+                textBox_WOUT.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wUQVal);
+                textBox_UQ.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wUDVal);
+                textBox_UD.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wIA_MaxVal);
+                textBox_IA_MAX.Text = strHex;
 
-                strDateTime = string.Format("0x{0:X4}", m_wIB_MaxVal);
-                textBox_IB_MAX.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wIC_MaxVal);
-                textBox_IC_MAX.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wIA_ARefVal);
-                textBox_IA_AREF.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wIB_ARefVal);
-                textBox_IB_AREF.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wIC_ARefVal);
-                textBox_IC_AREF.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wEmfVal);
-                textBox_EMF.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wPwmReal);
-                textBox_PWM_REAL.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wIQFDBVal);
-                textBox_IQFDB.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wTimArrVal);
-                textBox_tim_arr.Text = strDateTime;
-                strDateTime = string.Format("0x{0:X4}", m_wSpdCtrl);
-                textBox_StatusReg_SpdCtrl.Text = strDateTime;
+                strHex = string.Format("0x{0:X4}", m_wIB_MaxVal);
+                textBox_IB_MAX.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wIC_MaxVal);
+                textBox_IC_MAX.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wIA_ARefVal);
+                textBox_IA_AREF.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wIB_ARefVal);
+                textBox_IB_AREF.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wIC_ARefVal);
+                textBox_IC_AREF.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wEmfVal);
+                textBox_EMF.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wPwmReal);
+                textBox_PWM_REAL.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wIQFDBVal);
+                textBox_IQFDB.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wTimArrVal);
+                textBox_tim_arr.Text = strHex;
+                strHex = string.Format("0x{0:X4}", m_wSpdCtrl);
+                textBox_StatusReg_SpdCtrl.Text = strHex;
         }
 
-        //计算斐波那契
-        private int ComputeFibonacci(object sender, DoWorkEventArgs e)
+        private int PollDeviceStatus(object sender, DoWorkEventArgs e)
         {
-            // Despite its name, this is the background poll loop. It runs until cancelled or until
+            // The background poll loop. It runs until cancelled or until
             // communication fails. It returns -1 on cancel, 2 if the adapter mode cannot be set,
             // and 1 on a communication failure.
             int n = (int)e.Argument;
@@ -476,7 +475,7 @@ namespace IxbeZo
             TimeSpan ts = dtEndTime.Subtract(dtBeginTime);
 
             // Shows the span as "hh:mm:ss.ff", for example "00:01:23.45".
-            string tt2 = ts.ToString(@"hh\:mm\:ss\.ff");
+            string strElapsed = ts.ToString(@"hh\:mm\:ss\.ff");
             if (e.Error != null)
             {
                 lblMessage.Content = "ERROR";
@@ -514,7 +513,7 @@ namespace IxbeZo
                 statusBar1.Items.Add(textBlock3);
 
                 TextBlock textBlock4 = new TextBlock();
-                textBlock4.Text = tt2;
+                textBlock4.Text = strElapsed;
                 textBlock4.Width = 80;
                 statusBar1.Items.Add(textBlock4);
 
@@ -583,7 +582,7 @@ namespace IxbeZo
                 statusBar1.Items.Add(textBlock3);
 
                 TextBlock textBlock4 = new TextBlock();
-                textBlock4.Text = tt2;
+                textBlock4.Text = strElapsed;
                 textBlock4.Width = 80;
                 statusBar1.Items.Add(textBlock4);
 
@@ -747,8 +746,8 @@ namespace IxbeZo
             {
                 UInt16 tt=(byte)(m_bySlaveId & 0xFF) ;
                 m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = (byte)tt;
-                string strDateTime = String.Format("0x{0:X2}", m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId);
-                textBox_SetI2CAddr.Text = strDateTime;
+                string strHex = String.Format("0x{0:X2}", m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId);
+                textBox_SetI2CAddr.Text = strHex;
             }
             return bStatus;
         }
@@ -997,7 +996,7 @@ namespace IxbeZo
             //画面初始化操作
             bool bEn = bParamEn;
             btnDebug.IsEnabled = bEn;
-            btnStartBw.IsEnabled = bEn;
+            btnStop.IsEnabled = bEn;
             return 0;
         }
         #endregion

@@ -111,7 +111,7 @@ namespace IxbeZo
         /// </summary>
         private DllDebuggerAPI.PFN_GPL32DownloaderCallback pfnStatusCallback = new DllDebuggerAPI.PFN_GPL32DownloaderCallback(DllDebuggerAPI._DeviceStatusCallback);
 
-        private int i32Flag = 0;
+        private int i32DevChangeFlag = 0;
         private bool m_bFindDev = false;
         private ushort wTestIndex = 0;
         private ushort m_wFailRealCnt = 0;
@@ -214,7 +214,7 @@ namespace IxbeZo
             sPreCcfgReg.adwRegVal = new uint[384];
 
             commonConfigSetting = new FileScriptParser();
-            i32Flag = 1;
+            i32DevChangeFlag = 1;
 
             // Status polling runs every 200 ms, download polling every 50 ms, and the on-test step
             // every 3 s. The off, on/off and read timers get their intervals later, before they
@@ -267,7 +267,7 @@ namespace IxbeZo
             // The debug, background-work and ID read/write buttons start disabled until a device
             // is connected.
             this.btnDebug.IsEnabled = false;
-            this.btnStartBw.IsEnabled = false;
+            this.btnStop.IsEnabled = false;
             this.btn_ReadID.IsEnabled = false;
             this.btn_WriteID.IsEnabled = false;
 

@@ -25,16 +25,16 @@ namespace IxbeZo
         public const ushort MAX_VOL_CNT5 = 5;
 
         /// <summary>
-        /// The pen names do not match their brushes: blackPen strokes in yellow and is used for the
-        /// axes and curve segments, while redPen strokes in black.
+        /// curvePen strokes in yellow and is used for the axes and curve segments; blackPen strokes
+        /// in black.
         /// </summary>
-        public Pen blackPen = new Pen(Brushes.Yellow, DrawingConstants.PenThickness);
-        public Pen redPen = new Pen(Brushes.Black, DrawingConstants.PenThickness);
+        public Pen curvePen = new Pen(Brushes.Yellow, DrawingConstants.PenThickness);
+        public Pen blackPen = new Pen(Brushes.Black, DrawingConstants.PenThickness);
         /// <summary>
         /// Pen with a null brush, used for the horizontal grid lines, so those lines take up layout
         /// but paint nothing.
         /// </summary>
-        public Pen whitePen = new Pen(null, DrawingConstants.PenThickness);
+        public Pen gridPen = new Pen(null, DrawingConstants.PenThickness);
 
         public ushort wStopVLow = 1000;
         public ushort wStopVRange = 2000;
@@ -79,12 +79,12 @@ namespace IxbeZo
         private byte m_byPwmOffDis = 0;
 
         private byte m_byCurveEnSpd100 = 0;
-        private byte m_byX98Dis = 0;
+        private byte m_byX98En = 0;
         /// <summary>
         /// Nonzero draws the table reversed: points are walked from index m_i32Cnt - 1 down to 0,
         /// and the 98 % breakpoint is matched at fDutyMax - 98.
         /// </summary>
-        private byte m_byPwmRevDis = 0;//PwmRev：0:关,1:开
+        private byte m_byPwmRevEn = 0;//PwmRev：0:关,1:开
 
         /// <summary>
         /// Multiplier for the derived percentage shown next to a doubled 98 % point (see the
@@ -94,13 +94,13 @@ namespace IxbeZo
 
         /// <summary>
         /// Stores the curve flags only. The point count is not recomputed here, so call this before
-        /// InitEfuseBuffer, which reads m_byCurveEnSpd100 and m_byX98Dis.
+        /// InitEfuseBuffer, which reads m_byCurveEnSpd100 and m_byX98En.
         /// </summary>
-        public void SetCtrlCurveParam(byte byCurveEnSpd, byte byX98Dis, byte byPwmRevDis)
+        public void SetCtrlCurveParam(byte byCurveEnSpd, byte byX98En, byte byPwmRevEn)
         {
             m_byCurveEnSpd100 = byCurveEnSpd;
-            m_byX98Dis = byX98Dis;
-            m_byPwmRevDis = byPwmRevDis;
+            m_byX98En = byX98En;
+            m_byPwmRevEn = byPwmRevEn;
 
         }
         public void SetYMaxSel(byte value)
@@ -111,7 +111,7 @@ namespace IxbeZo
         /// <summary>
         /// Clears both tables, then picks the point count from the control mode, the stored curve
         /// flags and byPwmOffDis. Mode 0 yields 5 or 6 points; other modes yield 5, 6 or 7. With
-        /// X98Dis set the count is one higher than without it, and with PwmOffDis set it is one
+        /// X98En set the count is one higher than without it, and with PwmOffDis set it is one
         /// lower than without it.
         /// </summary>
         public void InitEfuseBuffer(byte byPwmOffDis, byte byCtrlMode)
@@ -126,12 +126,12 @@ namespace IxbeZo
             m_byPwmOffDis = byPwmOffDis;
 
             // Mode 0 ignores byPwmOffDis. It adds the sixth point only when the 100 % speed flag
-            // and X98Dis are both set.
+            // and X98En are both set.
             if (m_byCtrlMode == 0)
             {
                 if (m_byCurveEnSpd100 == 1)
                 {
-                    if (m_byX98Dis == 1)
+                    if (m_byX98En == 1)
                     {
                         m_i32Cnt = 6;
                     }
@@ -147,11 +147,11 @@ namespace IxbeZo
             else
             {
                 // In non-zero modes both branches of the CurveEnSpd100 test give the same result,
-                // so only X98Dis and PwmOffDis decide the count. For example, X98Dis = 1 and
+                // so only X98En and PwmOffDis decide the count. For example, X98En = 1 and
                 // PwmOffDis = 0 gives 7.
                 if (m_byCurveEnSpd100 == 1)
                 {
-                    if (m_byX98Dis == 1)
+                    if (m_byX98En == 1)
                     {
                         if (byPwmOffDis == 1)
                             m_i32Cnt = 6;
@@ -169,7 +169,7 @@ namespace IxbeZo
                 }
                 else
                 {
-                    if (m_byX98Dis == 1)
+                    if (m_byX98En == 1)
                     {
                         if (byPwmOffDis == 1)
                             m_i32Cnt = 6;
@@ -268,30 +268,30 @@ namespace IxbeZo
             //x -
             Point p1 = new Point(byXoffset, yLineHeight);
             Point p2 = new Point(xLineWidth, yLineHeight);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             // These two short strokes form the arrowhead at the right end of the x axis.
             p1 = new Point(xLineWidth, yLineHeight);
             p2 = new Point(xLineWidth - 5, yLineHeight - 3);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(xLineWidth, yLineHeight);
             p2 = new Point(xLineWidth - 5, yLineHeight + 3);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             //y |
             p1 = new Point(byXoffset, yLineHeight);
             p2 = new Point(byXoffset, 0);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             // These two short strokes form the arrowhead at the top of the y axis.
             p1 = new Point(byXoffset, 0);
             p2 = new Point(byXoffset + 3, 5);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(byXoffset, 0);
             p2 = new Point(byXoffset - 3, 5);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             // Shrinks the data area so the right end of the x axis, its arrowhead and the "Duty"
             // caption stay clear of the curve. The caption is placed at xLineWidth + 10, which
@@ -306,7 +306,7 @@ namespace IxbeZo
             // Dash pattern of 3 on and 6 off, in multiples of the pen width, starting 2 into the
             // pattern.
             dashpen.DashStyle = new DashStyle(new double[] { 3, 6 }, 2);
-            if (m_byPwmRevDis == 0)
+            if (m_byPwmRevEn == 0)
             {
                 // Each pass draws two segments, i to i+1 and i+1 to i+2, and the extra i++ at the
                 // end of the body moves i by 2. So i takes the values 0, 2, 4, ... and the points
@@ -341,7 +341,7 @@ namespace IxbeZo
 
                         p1 = new Point(x1, y1);
                         p2 = new Point(x2, y2);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         p3 = new Point(byXoffset, y1);
                         p4 = p1;
@@ -363,7 +363,7 @@ namespace IxbeZo
                         y3 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[i + 2] / fStopVLowVRangeMax));
                         p1 = p2;
                         p2 = new Point(x3, y3);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         // The vertical drop to the x axis is drawn for the final point, index 6,
                         // only.
@@ -390,7 +390,7 @@ namespace IxbeZo
 
                         p1 = new Point(x1, y1);
                         p2 = new Point(x2, y2);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         // Already guaranteed by the enclosing branch.
                         if (m_i32Cnt == 5)
@@ -419,7 +419,7 @@ namespace IxbeZo
 
                         p1 = p2;
                         p2 = new Point(x3, y3);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         //sameperiod 2point
                         if (m_i32Cnt == 5)
@@ -439,9 +439,9 @@ namespace IxbeZo
                     }
                     else
                     {
-                        // Six-point layout with both X98Dis and PwmOffDis set. Here the 98 shift
+                        // Six-point layout with both X98En and PwmOffDis set. Here the 98 shift
                         // is applied to x1 and x3 only. x2 keeps the raw duty.
-                        if (m_byX98Dis == 1 && m_byPwmOffDis == 1)
+                        if (m_byX98En == 1 && m_byPwmOffDis == 1)
                         {
                             x1 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[i] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                             y1 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[i] / fStopVLowVRangeMax));
@@ -449,7 +449,7 @@ namespace IxbeZo
                             x2 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[i + 1] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                             y2 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[i + 1] / fStopVLowVRangeMax));
 
-                            if (m_byX98Dis == 1)
+                            if (m_byX98En == 1)
                             {
                                 if (m_byPwmOffDis == 1)
                                 {
@@ -468,7 +468,7 @@ namespace IxbeZo
 
                             p1 = new Point(x1, y1);
                             p2 = new Point(x2, y2);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             // Both conditions are true for an even count, and the 7 and 5 counts
                             // never reach this branch. Guide lines are skipped on the first pass.
@@ -504,7 +504,7 @@ namespace IxbeZo
                             {
                                 x3 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[i + 2] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                                 y3 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[i + 2] / fStopVLowVRangeMax));
-                                if (m_byX98Dis == 1)
+                                if (m_byX98En == 1)
                                 {
                                     if (m_byPwmOffDis == 1)
                                     {
@@ -520,7 +520,7 @@ namespace IxbeZo
 
                                 p1 = p2;
                                 p2 = new Point(x3, y3);
-                                drawingContext.DrawLine(blackPen, p1, p2);
+                                drawingContext.DrawLine(curvePen, p1, p2);
 
                                 if (m_i32Cnt == 5)
                                 {
@@ -558,7 +558,7 @@ namespace IxbeZo
 
                             p1 = new Point(x1, y1);
                             p2 = new Point(x2, y2);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             // Uses exact floating-point equality, so it matches only when both
                             // points map to the same duty (after the 98 shift) or the same value.
@@ -616,7 +616,7 @@ namespace IxbeZo
 
                                 p1 = p2;
                                 p2 = new Point(x3, y3);
-                                drawingContext.DrawLine(blackPen, p1, p2);
+                                drawingContext.DrawLine(curvePen, p1, p2);
 
                                 //sameperiod 1point
                                 p3 = new Point(xPreValue, y3);
@@ -674,7 +674,7 @@ namespace IxbeZo
 
                         p1 = new Point(x1, y1);
                         p2 = new Point(x2, y2);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         p3 = new Point(byXoffset, y1);
                         p4 = p1;
@@ -702,7 +702,7 @@ namespace IxbeZo
 
                         p1 = p2;
                         p2 = new Point(x3, y3);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         if (m_i32Cnt == 7)
                         {
@@ -731,7 +731,7 @@ namespace IxbeZo
 
                         p1 = new Point(x1, y1);
                         p2 = new Point(x2, y2);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         if (m_i32Cnt == 5)
                         {
@@ -779,7 +779,7 @@ namespace IxbeZo
 
                         p1 = p2;
                         p2 = new Point(x3, y3);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         p7 = p2;
                         p8 = new Point(x3, yLineHeight);
@@ -789,7 +789,7 @@ namespace IxbeZo
                     {
                         // Reversed six-point layout with both flags set. The shift toward 7 %
                         // applies to x2 and x3 only.
-                        if (m_byX98Dis == 1 && m_byPwmOffDis == 1)
+                        if (m_byX98En == 1 && m_byPwmOffDis == 1)
                         {
                             x1 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[byValue - i] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                             y1 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[byValue - i] / fStopVLowVRangeMax));
@@ -798,7 +798,7 @@ namespace IxbeZo
                             y2 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[byValue - (i + 1)] / fStopVLowVRangeMax));
 
 
-                            if (m_byX98Dis == 1)
+                            if (m_byX98En == 1)
                             {
                                 if (m_byPwmOffDis == 1)
                                 {
@@ -818,7 +818,7 @@ namespace IxbeZo
 
                             p1 = new Point(x1, y1);
                             p2 = new Point(x2, y2);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             // The horizontal dash starts at xPreValue only on the pass with i ==
                             // 4. On every other pass it starts at the y axis.
@@ -849,7 +849,7 @@ namespace IxbeZo
                             x3 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[byValue - (i + 2)] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                             y3 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[byValue - (i + 2)] / fStopVLowVRangeMax));
 
-                            if (m_byX98Dis == 1)
+                            if (m_byX98En == 1)
                             {
                                 if (m_byPwmOffDis == 1)
                                 {
@@ -865,7 +865,7 @@ namespace IxbeZo
 
                             p1 = p2;
                             p2 = new Point(x3, y3);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             // m_i32Cnt is even in this branch, so this block does not run.
                             if (m_i32Cnt == 5)
@@ -903,7 +903,7 @@ namespace IxbeZo
 
                             p1 = new Point(x1, y1);
                             p2 = new Point(x2, y2);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             // Same shape-based guide rule as the forward layout, except that
                             // horizontal dashes always start at the y axis.
@@ -962,7 +962,7 @@ namespace IxbeZo
 
                             p1 = p2;
                             p2 = new Point(x3, y3);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             //sameperiod 1point
                             p5 = new Point(byXoffset, y3);
@@ -993,7 +993,7 @@ namespace IxbeZo
             string strYValue = "";
             // Right-hand duty label: the last table entry when forward, the first when reversed.
             // It is placed 15 left of the end of the data area.
-            if (m_byPwmRevDis == 0)
+            if (m_byPwmRevEn == 0)
                 strYValue = m_fTableCurveDuty[m_i32Cnt - 1].ToString() + "%";
             else
                 strYValue = m_fTableCurveDuty[0].ToString() + "%";
@@ -1023,11 +1023,11 @@ namespace IxbeZo
             }
 
             string speedValue_max = m_fTableCurvesRPM[m_i32Cnt - 1].ToString();
-            // With both the 100 % speed flag and X98Dis set, the top value label is suppressed by
+            // With both the 100 % speed flag and X98En set, the top value label is suppressed by
             // forcing the text to "0".
             if (m_byCurveEnSpd100 == 1)
             {
-                if (m_byX98Dis == 1)
+                if (m_byX98En == 1)
                 {
                     speedValue_max = "0";
                 }
@@ -1039,7 +1039,7 @@ namespace IxbeZo
                 strAxis(drawingContext, speedValue_max, textPoint);
             }
 
-            if (m_byPwmRevDis == 0)
+            if (m_byPwmRevEn == 0)
             {
                 // Labels for points 2 up to m_i32Cnt - 2. Points 0 and 1 and the last point are
                 // labelled above, or not at all.
@@ -1154,13 +1154,13 @@ namespace IxbeZo
 
             // Horizontal grid rows, one every rowHeight, starting at the top. The count runs past
             // Rows (Rows * 1.75 + 1 lines), so some may fall below the visible area. They are
-            // drawn with whitePen, which has no brush.
+            // drawn with gridPen, which has no brush.
             for (int i = 0; i <= DrawingConstants.Rows * 1.75; i++)
             {
                 // The guideline pair around each row's y snaps the line to device pixels, so the
                 // thin line does not blur across two pixel rows.
                 drawingContext.PushGuidelineSet(new GuidelineSet(null, new double[] { p2.Y - DrawingConstants.HalfOfPenThickness, p2.Y + DrawingConstants.HalfOfPenThickness }));
-                drawingContext.DrawLine(whitePen, p1, p2);
+                drawingContext.DrawLine(gridPen, p1, p2);
                 drawingContext.Pop();
 
                 p1.Offset(0, rowHeight);
@@ -1187,28 +1187,28 @@ namespace IxbeZo
             //x -
             Point p1 = new Point(byXoffset, yLineHeight);
             Point p2 = new Point(xLineWidth, yLineHeight);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(xLineWidth, yLineHeight);
             p2 = new Point(xLineWidth - 5, yLineHeight - 3);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(xLineWidth, yLineHeight);
             p2 = new Point(xLineWidth - 5, yLineHeight + 3);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             //y |
             p1 = new Point(byXoffset, yLineHeight);
             p2 = new Point(byXoffset, 0);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(byXoffset, 0);
             p2 = new Point(byXoffset + 3, 5);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(byXoffset, 0);
             p2 = new Point(byXoffset - 3, 5);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             xLineWidth -= 40;
 
@@ -1218,7 +1218,7 @@ namespace IxbeZo
             Point p3, p4, p5, p6, p7, p8;
             Pen dashpen = new Pen(Brushes.LightGray, 1);
             dashpen.DashStyle = new DashStyle(new double[] { 3, 6 }, 2);
-            if (m_byPwmRevDis == 0)
+            if (m_byPwmRevEn == 0)
             {
                 // Forward pass steps by 2, as in the speed routine. The 98 points are drawn at 93.
                 for (int i = 0; i < m_i32Cnt - 1; i++)
@@ -1246,7 +1246,7 @@ namespace IxbeZo
 
                         p1 = new Point(x1, y1);
                         p2 = new Point(x2, y2);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         p3 = new Point(byXoffset, y1);
                         p4 = p1;
@@ -1266,7 +1266,7 @@ namespace IxbeZo
                         y3 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[i + 2] / fStopVLowVRangeMax));
                         p1 = p2;
                         p2 = new Point(x3, y3);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         if (m_i32Cnt == 7 && i + 2 == 6)
                         {
@@ -1291,7 +1291,7 @@ namespace IxbeZo
 
                         p1 = new Point(x1, y1);
                         p2 = new Point(x2, y2);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         if (m_i32Cnt == 5)
                         {
@@ -1319,7 +1319,7 @@ namespace IxbeZo
 
                         p1 = p2;
                         p2 = new Point(x3, y3);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         //sameperiod 2point
                         if (m_i32Cnt == 5)
@@ -1339,7 +1339,7 @@ namespace IxbeZo
                     }
                     else
                     {
-                        if (m_byX98Dis == 1 && m_byPwmOffDis == 1)
+                        if (m_byX98En == 1 && m_byPwmOffDis == 1)
                         {
                             x1 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[i] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                             y1 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[i] / fStopVLowVRangeMax));
@@ -1347,7 +1347,7 @@ namespace IxbeZo
                             x2 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[i + 1] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                             y2 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[i + 1] / fStopVLowVRangeMax));
 
-                            if (m_byX98Dis == 1)
+                            if (m_byX98En == 1)
                             {
                                 if (m_byPwmOffDis == 1)
                                 {
@@ -1366,7 +1366,7 @@ namespace IxbeZo
 
                             p1 = new Point(x1, y1);
                             p2 = new Point(x2, y2);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             if (m_i32Cnt == 6 || m_i32Cnt % 2 == 0)
                             {
@@ -1395,7 +1395,7 @@ namespace IxbeZo
                             {
                                 x3 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[i + 2] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                                 y3 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[i + 2] / fStopVLowVRangeMax));
-                                if (m_byX98Dis == 1)
+                                if (m_byX98En == 1)
                                 {
                                     if (m_byPwmOffDis == 1)
                                     {
@@ -1411,7 +1411,7 @@ namespace IxbeZo
 
                                 p1 = p2;
                                 p2 = new Point(x3, y3);
-                                drawingContext.DrawLine(blackPen, p1, p2);
+                                drawingContext.DrawLine(curvePen, p1, p2);
 
                                 if (m_i32Cnt == 5)
                                 {
@@ -1449,7 +1449,7 @@ namespace IxbeZo
 
                             p1 = new Point(x1, y1);
                             p2 = new Point(x2, y2);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             if (p1.X == p2.X)
                             {
@@ -1503,7 +1503,7 @@ namespace IxbeZo
 
                                 p1 = p2;
                                 p2 = new Point(x3, y3);
-                                drawingContext.DrawLine(blackPen, p1, p2);
+                                drawingContext.DrawLine(curvePen, p1, p2);
 
                                 //sameperiod 1point
                                 p3 = new Point(xPreValue, y3);
@@ -1555,7 +1555,7 @@ namespace IxbeZo
 
                         p1 = new Point(x1, y1);
                         p2 = new Point(x2, y2);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         p3 = new Point(byXoffset, y1);
                         p4 = p1;
@@ -1581,7 +1581,7 @@ namespace IxbeZo
 
                         p1 = p2;
                         p2 = new Point(x3, y3);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         if (m_i32Cnt == 7)
                         {
@@ -1608,7 +1608,7 @@ namespace IxbeZo
 
                         p1 = new Point(x1, y1);
                         p2 = new Point(x2, y2);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         if (m_i32Cnt == 5)
                         {
@@ -1654,7 +1654,7 @@ namespace IxbeZo
 
                         p1 = p2;
                         p2 = new Point(x3, y3);
-                        drawingContext.DrawLine(blackPen, p1, p2);
+                        drawingContext.DrawLine(curvePen, p1, p2);
 
                         p7 = p2;
                         p8 = new Point(x3, yLineHeight);
@@ -1662,7 +1662,7 @@ namespace IxbeZo
                     }
                     else
                     {
-                        if (m_byX98Dis == 1 && m_byPwmOffDis == 1)
+                        if (m_byX98En == 1 && m_byPwmOffDis == 1)
                         {
                             x1 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[byValue - i] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                             y1 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[byValue - i] / fStopVLowVRangeMax));
@@ -1671,7 +1671,7 @@ namespace IxbeZo
                             y2 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[byValue - (i + 1)] / fStopVLowVRangeMax));
 
 
-                            if (m_byX98Dis == 1)
+                            if (m_byX98En == 1)
                             {
                                 if (m_byPwmOffDis == 1)
                                 {
@@ -1691,7 +1691,7 @@ namespace IxbeZo
 
                             p1 = new Point(x1, y1);
                             p2 = new Point(x2, y2);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             if (i == 4)
                                 p3 = new Point(xPreValue, y1);
@@ -1718,7 +1718,7 @@ namespace IxbeZo
                             x3 = (float)(((xLineWidth) - byXoffset) * (m_fTableCurveDuty[byValue - (i + 2)] / fDutyMax) + byXoffset); //((600) - 0) * (a/fDutyMax) + 0
                             y3 = (float)((yLineHeight) - (yLineHeight) * (m_fTableCurvesRPM[byValue - (i + 2)] / fStopVLowVRangeMax));
 
-                            if (m_byX98Dis == 1)
+                            if (m_byX98En == 1)
                             {
                                 if (m_byPwmOffDis == 1)
                                 {
@@ -1734,7 +1734,7 @@ namespace IxbeZo
 
                             p1 = p2;
                             p2 = new Point(x3, y3);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             if (m_i32Cnt == 5)
                             {
@@ -1771,7 +1771,7 @@ namespace IxbeZo
 
                             p1 = new Point(x1, y1);
                             p2 = new Point(x2, y2);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             if (p1.X == p2.X)
                             {
@@ -1828,7 +1828,7 @@ namespace IxbeZo
 
                             p1 = p2;
                             p2 = new Point(x3, y3);
-                            drawingContext.DrawLine(blackPen, p1, p2);
+                            drawingContext.DrawLine(curvePen, p1, p2);
 
                             //sameperiod 1point
                             p5 = new Point(byXoffset, y3);
@@ -1859,7 +1859,7 @@ namespace IxbeZo
 
             // The initial "100%" is always replaced by one of the two branches below.
             string strYValue = "100%";
-            if (m_byPwmRevDis == 0)
+            if (m_byPwmRevEn == 0)
                 strYValue = m_fTableCurveDuty[m_i32Cnt - 1].ToString() + "%";
             else
                 strYValue = m_fTableCurveDuty[0].ToString() + "%";
@@ -1886,11 +1886,11 @@ namespace IxbeZo
             }
 
             string speedValue_max = m_fTableCurvesRPM[m_i32Cnt - 1].ToString("0.000");
-            // With the 100 % speed flag and X98Dis both set, the top current label is hidden, as
+            // With the 100 % speed flag and X98En both set, the top current label is hidden, as
             // in the speed view.
             if (m_byCurveEnSpd100 == 1)
             {
-                if (m_byX98Dis == 1)
+                if (m_byX98En == 1)
                 {
                     speedValue_max = "0.000";
                 }
@@ -1902,7 +1902,7 @@ namespace IxbeZo
                 strAxis(drawingContext, speedValue_max, textPoint);
             }
 
-            if (m_byPwmRevDis == 0)
+            if (m_byPwmRevEn == 0)
             {
                 for (int i = 0; i < m_i32Cnt - 1; i++)
                 {
@@ -1999,7 +1999,7 @@ namespace IxbeZo
             for (int i = 0; i <= DrawingConstants.Rows * 1.75; i++)
             {
                 drawingContext.PushGuidelineSet(new GuidelineSet(null, new double[] { p2.Y - DrawingConstants.HalfOfPenThickness, p2.Y + DrawingConstants.HalfOfPenThickness }));
-                drawingContext.DrawLine(whitePen, p1, p2);
+                drawingContext.DrawLine(gridPen, p1, p2);
                 drawingContext.Pop();
 
                 p1.Offset(0, rowHeight);
@@ -2029,28 +2029,28 @@ namespace IxbeZo
             //x -
             Point p1 = new Point(byXoffset, yLineHeight);
             Point p2 = new Point(xLineWidth, yLineHeight);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(xLineWidth, yLineHeight);
             p2 = new Point(xLineWidth - 5, yLineHeight - 3);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(xLineWidth, yLineHeight);
             p2 = new Point(xLineWidth - 5, yLineHeight + 3);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             //y |
             p1 = new Point(byXoffset, yLineHeight);
             p2 = new Point(byXoffset, 0);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(byXoffset, 0);
             p2 = new Point(byXoffset + 3, 5);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             p1 = new Point(byXoffset, 0);
             p2 = new Point(byXoffset - 3, 5);
-            drawingContext.DrawLine(blackPen, p1, p2);
+            drawingContext.DrawLine(curvePen, p1, p2);
 
             xLineWidth -= 40;
 
@@ -2062,7 +2062,7 @@ namespace IxbeZo
             Point p3, p4, p5, p6, p7, p8;
             Pen dashpen = new Pen(Brushes.LightGray, 1);
             dashpen.DashStyle = new DashStyle(new double[] { 3, 6 }, 2);
-            if (m_byPwmRevDis == 0)
+            if (m_byPwmRevEn == 0)
             {
                 // Steps by 2 like the other routines, but stops right after the first segment on
                 // the pass with i == m_i32Cnt - 2. With 5 points that pass never comes (i goes 0,
@@ -2088,7 +2088,7 @@ namespace IxbeZo
 
                     p1 = new Point(x1, y1);
                     p2 = new Point(x2, y2);
-                    drawingContext.DrawLine(blackPen, p1, p2);
+                    drawingContext.DrawLine(curvePen, p1, p2);
 
                     p3 = new Point(byXoffset, y1);
                     p4 = p1;
@@ -2121,7 +2121,7 @@ namespace IxbeZo
 
                     p1 = p2;
                     p2 = new Point(x3, y3);
-                    drawingContext.DrawLine(blackPen, p1, p2);
+                    drawingContext.DrawLine(curvePen, p1, p2);
 
                     p1 = new Point(byXoffset, y3);
                     p2 = new Point(x3, y3);
@@ -2158,7 +2158,7 @@ namespace IxbeZo
 
                     p1 = new Point(x1, y1);
                     p2 = new Point(x2, y2);
-                    drawingContext.DrawLine(blackPen, p1, p2);
+                    drawingContext.DrawLine(curvePen, p1, p2);
 
                     p3 = new Point(byXoffset, y1);
                     p4 = p1;
@@ -2189,7 +2189,7 @@ namespace IxbeZo
 
                     p1 = p2;
                     p2 = new Point(x3, y3);
-                    drawingContext.DrawLine(blackPen, p1, p2);
+                    drawingContext.DrawLine(curvePen, p1, p2);
 
                     p1 = new Point(byXoffset, y3);
                     p2 = new Point(x3, y3);
@@ -2217,7 +2217,7 @@ namespace IxbeZo
 
             // Reversed mode keeps this default "100%" text for the right-hand label.
             string strYValue = "100%";
-            if (m_byPwmRevDis == 0)
+            if (m_byPwmRevEn == 0)
                 strYValue = m_fTableCurveDuty[m_i32Cnt - 1].ToString() + "%"; ;
 
             textPoint = new Point(xLineWidth - 15, yLineHeight);
@@ -2249,7 +2249,7 @@ namespace IxbeZo
             textPoint = new Point(10, yLineHeight - 8 - (yLineHeight) * (m_fTableCurvesRPM[m_i32Cnt - 1] / fStopVLowVRangeMax));
             strAxis(drawingContext, strSpeedValue_max, textPoint);
 
-            if (m_byPwmRevDis == 0)
+            if (m_byPwmRevEn == 0)
             {
                 for (int i = 0; i < m_i32Cnt - 1; i++)
                 {
@@ -2348,7 +2348,7 @@ namespace IxbeZo
             for (int i = 0; i <= DrawingConstants.Rows * 1.75; i++)
             {
                 drawingContext.PushGuidelineSet(new GuidelineSet(null, new double[] { p2.Y - DrawingConstants.HalfOfPenThickness, p2.Y + DrawingConstants.HalfOfPenThickness }));
-                drawingContext.DrawLine(whitePen, p1, p2);
+                drawingContext.DrawLine(gridPen, p1, p2);
                 drawingContext.Pop();
 
                 p1.Offset(0, rowHeight);

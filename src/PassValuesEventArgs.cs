@@ -13,11 +13,11 @@ namespace IxbeZo
         public PassValuesEventArgs()
         { }
         // 对象生成,且参数赋值（类似构造函数重载）
-        public PassValuesEventArgs(ParamStructureDef.S_SpecialRegCfg sMotorParamCfg)
+        public PassValuesEventArgs(ParamStructureDef.S_SpecialRegCfg sSpecialRegCfg)
         {
             // If S_SpecialRegCfg is a struct, this stores a copy, so later changes to the caller's
             // variable do not reach this object.
-            this.m_sPassSpecialRegCfg = sMotorParamCfg;
+            this.m_sPassSpecialRegCfg = sSpecialRegCfg;
         }
         // 对象生成,且参数赋值（类似构造函数重载）
         public PassValuesEventArgs(string refName, string refPlace, int refAge)
