@@ -52,8 +52,8 @@ namespace IxbeZo
             int i;
 
             DllDebuggerAPI.S_PreReg sPreRegTmp = new DllDebuggerAPI.S_PreReg();
-            sPreRegTmp.adwRegAdd = new uint[384];
-            sPreRegTmp.adwRegVal = new uint[384];
+            sPreRegTmp.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sPreRegTmp.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             // 34 registers are used: the 32 configuration bytes start at register index 3, so
             // indices 3..34 are read below.
@@ -75,10 +75,10 @@ namespace IxbeZo
             }
 
             ushort wCRCRet = 0;
-            ushort wDefaultCRC = 0xffff;
+            ushort wDefaultCRC = CRC_SEED;
 
             // CRC-16 over the 32 bytes, seeded with 0xFFFF.
-            wCRCRet = crc16(m_byEfuseArr, 0, 32, wDefaultCRC);
+            wCRCRet = crc16(m_byEfuseArr, 0, I2CBytes, wDefaultCRC);
 
             // The bit buffer holds one bit per byte. Configuration bits start at offset 128, and a
             // second copy starts at 640.
@@ -357,7 +357,7 @@ namespace IxbeZo
             // states it set.
             HandleSpdCtrlShow(bySpdCtrlMd);
 
-            if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd == 3)
+            if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd == SpdCtrlM_CLOCK)
             {
                 // In mode 3, quick start is forced off and locked, and the SPI-debug and direction
                 // options are locked too.
@@ -384,7 +384,7 @@ namespace IxbeZo
                 comboBox_StartClk.IsEnabled = false;
 
                 // Outside mode 3, SPI-debug and direction are editable only in mode 2.
-                if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd == 2)
+                if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd == SpdCtrlM_I2C)
                 {
                     radioBtn_SPIDebugDis.IsEnabled = true;
                     radioBtn_SPIDebugEn.IsEnabled = true;
@@ -430,7 +430,7 @@ namespace IxbeZo
         {
             // Modes 0 and 1 force the PWM gate driver (SPI debug disabled) and lock the related
             // options.
-            if ((bySpdCtrlMd == 0) || (bySpdCtrlMd == 1))
+            if ((bySpdCtrlMd == SpdCtrlM_Anolog) || (bySpdCtrlMd == SpdCtrlM_DIGITAL))
             {
                 radioBtn_SPIDebugDis.IsChecked = true;
                 radioBtn_MotorDirDis.IsEnabled = false;
@@ -450,7 +450,7 @@ namespace IxbeZo
 
             // In mode 3 the hysteresis options are frequencies; in the other modes they are
             // duty-cycle percentages.
-            if (bySpdCtrlMd == 3)
+            if (bySpdCtrlMd == SpdCtrlM_CLOCK)
             {
                 radioButton_PwmOnOffhys0.Content = "8 Hz";
                 radioButton_PwmOnOffhys1.Content = "20 Hz";
@@ -542,7 +542,7 @@ namespace IxbeZo
                     i32DevChangeFlag = 0;
                     switch (nPara)
                     {
-                        case 0x8000:  //device plugged
+                        case DBT_DEVICEARRIVAL:  //device plugged
                             DriveInfo[] arrDriveStr = DriveInfo.GetDrives();
                             foreach (DriveInfo drvStr in arrDriveStr)
                             {
@@ -555,7 +555,7 @@ namespace IxbeZo
                                 }
                             }
                             break;
-                        case 0x8004:  //device pulled out
+                        case DBT_DEVICEREMOVECOMPLETE:  //device pulled out
                             i32DevChangeFlag = 2;
                             break;
                         default:

@@ -626,8 +626,8 @@ namespace IxbeZo
             sLogPreReg = new DllDebuggerAPI.S_PreReg();
             // The log copies into fresh 384-slot arrays, so it is a snapshot of sPreReg.
             // byRegisterNum is a byte, so at most 255 entries are copied.
-            sLogPreReg.adwRegAdd = new uint[384];
-            sLogPreReg.adwRegVal = new uint[384];
+            sLogPreReg.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sLogPreReg.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
             int nIndex = 0;
             sLogPreReg.byRegisterNum = sPreReg.byRegisterNum;
             for (nIndex = 0; nIndex < sPreReg.byRegisterNum; nIndex++)
@@ -645,8 +645,8 @@ namespace IxbeZo
             bool bRes = true;
             DllDebuggerAPI.S_PreReg sLogPreReg;
             sLogPreReg = new DllDebuggerAPI.S_PreReg();
-            sLogPreReg.adwRegAdd = new uint[384];
-            sLogPreReg.adwRegVal = new uint[384];
+            sLogPreReg.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sLogPreReg.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
             int nIndex = 0;
             sLogPreReg.byRegisterNum = sPreReg.byRegisterNum;
             for (nIndex = 0; nIndex < sPreReg.byRegisterNum; nIndex++)
@@ -666,8 +666,8 @@ namespace IxbeZo
             bool bRes = true;
             DllDebuggerAPI.S_PreReg sLogEfuse;
             sLogEfuse = new DllDebuggerAPI.S_PreReg();
-            sLogEfuse.adwRegAdd = new uint[384];
-            sLogEfuse.adwRegVal = new uint[384];
+            sLogEfuse.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sLogEfuse.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
             int nIndex = 0;
             sLogEfuse.byRegisterNum = sPreRReg.byRegisterNum;
             for (nIndex = 0; nIndex < sPreRReg.byRegisterNum; nIndex++)
@@ -685,8 +685,8 @@ namespace IxbeZo
             bool bRes = true;
             DllDebuggerAPI.S_PreReg sLogEfuse;
             sLogEfuse = new DllDebuggerAPI.S_PreReg();
-            sLogEfuse.adwRegAdd = new uint[384];
-            sLogEfuse.adwRegVal = new uint[384];
+            sLogEfuse.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sLogEfuse.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
             int nIndex = 0;
             sLogEfuse.byRegisterNum = sPreRReg.byRegisterNum;
             for (nIndex = 0; nIndex < sPreRReg.byRegisterNum; nIndex++)

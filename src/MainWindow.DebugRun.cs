@@ -234,8 +234,8 @@ namespace IxbeZo
 
                 // Operation type must be set before every pass-through that depends on it; the
                 // earlier setting (4, 19) was for the calibration read and first write.
-                byOptType = 0x01;
-                byAccType = 0x02;
+                byOptType = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_READ;
+                byAccType = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_BIIC_CMD;
                 bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byAccType);
                 //bRet false means fail to execute command
                 if (bRet == false)
@@ -284,8 +284,8 @@ namespace IxbeZo
                     sPreCcfgReg.adwRegVal[0] = 0;
                     byTemp = 0;
 
-                    byOptType = 0x01;
-                    byAccType = 0x02;
+                    byOptType = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_READ;
+                    byAccType = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_BIIC_CMD;
                     bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byAccType);
 
                     i32Ret = DllDebuggerAPI.DLL_FT8215CmdPassThrough(0, ref sPreCcfgReg);

@@ -317,7 +317,7 @@ namespace IxbeZo
             byte wPwmHys = 0;
             // Speed-control mode 3 takes its PWM hysteresis from a separate field. The value is
             // shifted into bit 4, so it must be 0 or 1.
-            if (bySpdCtrlMd == 3)
+            if (bySpdCtrlMd == SpdCtrlM_CLOCK)
                 wPwmHys = m_sMotorParamCfg.m_sRunCfg.byPwmOnoffhysClk;
             else
                 wPwmHys = m_sMotorParamCfg.m_sRunCfg.byPwmOnoffhys;
@@ -622,7 +622,7 @@ namespace IxbeZo
                 }
                 byte byStartClk = m_sMotorParamCfg.m_sOhterCfg.byStartClk;
                 byte byPWM4096X98Data = 10;
-                if (bySpdCtrlMd == 3)
+                if (bySpdCtrlMd == SpdCtrlM_CLOCK)
                 {
                     // In clock speed mode this byte carries the start-clock bits and a fixed 6-bit
                     // value instead of the XON0 nibble.

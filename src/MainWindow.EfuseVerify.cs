@@ -156,8 +156,8 @@ namespace IxbeZo
 
                 #region read efuse
 
-                byte byMode1 = 2;       //current mode
-                byte byOptType = 1;           //pre-read
+                byte byMode1 = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_BIIC_CMD;       //current mode
+                byte byOptType = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_READ;           //pre-read
                 bool flag = DllDebuggerAPI.DLL_GPLB32SetOptType(byOptType, byMode1);
 
                 //-----------special for determining what mode flashMtp is operating on--------------
@@ -170,8 +170,8 @@ namespace IxbeZo
                 iRet = DllDebuggerAPI.DLL_FT8215CmdPassThrough(0, ref sSrcPreReg);
                 byte byTmp = (byte)sSrcPreReg.adwRegVal[0];
 
-                byMode1 = 5;
-                byte byMode2 = 5;
+                byMode1 = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_BFLASH_READ;
+                byte byMode2 = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_LBIC_CMD;
                 flag = DllDebuggerAPI.DLL_GPLB32SetOptType(byMode1, byMode2);
                 // Returns with no message shown.
                 if (!flag)
@@ -291,13 +291,13 @@ namespace IxbeZo
                 sSrcPreReg.adwRegVal[i] = (ushort)0;
             }
             //-----------------init empty readback buffer--------------
-            for (int k = 0; k < 1024; k++)
+            for (int k = 0; k < DllDebuggerAPI.MAX_EFUSE_NUM; k++)
             {
                 m_byAdminREfuseBitArr[k] = 0;
             }
 
             ushort i16TgtCRC = 0x0000;
-            ushort wEdge = 65535;
+            ushort wEdge = CRC_SEED;
 
             
             //-------read boot block data---------
@@ -308,8 +308,8 @@ namespace IxbeZo
             ushort wMcsStart = 0;
             ushort wBkStart = 512;
 
-            byMode1 = 5;    //current mode, auto load
-            byMode2 = 5;
+            byMode1 = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_BFLASH_READ;    //current mode, auto load
+            byMode2 = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_LBIC_CMD;
             bool flag = DllDebuggerAPI.DLL_GPLB32SetOptType(byMode1, byMode2);
 
             //--------------------------------cal-crc-------------------------------------------------
@@ -365,8 +365,8 @@ namespace IxbeZo
                 }
 
                 //so actually read from flash io --memory array
-                byMode1 = 6;
-                byMode2 = 5;
+                byMode1 = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_CFLASH_READ;
+                byMode2 = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_LBIC_CMD;
                 flag = DllDebuggerAPI.DLL_GPLB32SetOptType(byMode1, byMode2);    //rd flash
 
                 sSrcPreReg.adwRegAdd[0] = wRdStartAddr;
@@ -407,8 +407,8 @@ namespace IxbeZo
                 }
 
                 //set mode
-                byMode1 = 6;
-                byMode2 = 5;
+                byMode1 = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_CFLASH_READ;
+                byMode2 = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_LBIC_CMD;
                 flag = DllDebuggerAPI.DLL_GPLB32SetOptType(byMode1, byMode2);
 
 
@@ -531,7 +531,7 @@ namespace IxbeZo
             int iLdStart = 128;
             int iBkStart = 640;           
             ushort wCodeLength = 374;
-            ushort wEdge = 65535;
+            ushort wEdge = CRC_SEED;
             byte byDebugStyle = 7;     //writing mode
             string strTmpEdit;
             int iRet = 0;
@@ -638,10 +638,9 @@ namespace IxbeZo
                 u16TmpVal = (ushort)(u16TmpValue ^ u16TmpBuf);
                 u16TmpValue <<= 1;
                 u16TmpBuf <<= 1;
-                // DBT_DEVICEARRIVAL is 0x8000 here, so this tests the top bit of the 16-bit value;
-                // changing that constant changes the checksum.
-                if ((u16TmpVal & DBT_DEVICEARRIVAL) > 0)
-                    u16TmpValue ^= 0x1021;
+                // Tests the top bit of the 16-bit value.
+                if ((u16TmpVal & 0x8000) > 0)
+                    u16TmpValue ^= POLY16;
             }
             return u16TmpValue;
         }
@@ -680,7 +679,7 @@ namespace IxbeZo
                     BinaryReader rs = new BinaryReader(fs);
                     // Only an exact 1024-byte file is accepted; the buffer is filled in place and
                     // is assumed to be at least that long.
-                    if (fs.Length == 1024)
+                    if (fs.Length == DllDebuggerAPI.MAX_EFUSE_NUM)
                     {
                         byte[] pbyTmp = pbyDataBuf;
                         rs.Read(pbyTmp, 0, (int)fs.Length);

@@ -134,8 +134,8 @@ namespace IxbeZo
 
             int iRegCnt;
             DllDebuggerAPI.S_PreReg sPreReg_temp = new DllDebuggerAPI.S_PreReg();
-            sPreReg_temp.adwRegAdd = new UInt32[384];
-            sPreReg_temp.adwRegVal = new UInt32[384];
+            sPreReg_temp.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sPreReg_temp.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             // Sets the count on the shared sPreReg, not on sPreReg_temp. Only sPreReg_temp is used
             // by the transfers below.
@@ -534,8 +534,8 @@ namespace IxbeZo
 
             //set reg array
             sLogPreReg.byRegisterNum = 1;
-            sLogPreReg.adwRegAdd = new UInt32[384];
-            sLogPreReg.adwRegVal = new UInt32[384];
+            sLogPreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sLogPreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             // Returns 0 when the primary block's stored CRC matches its data, 2 when both primary
             // and backup are bad, and otherwise the result of the backup read or of the repair.
@@ -621,8 +621,8 @@ namespace IxbeZo
             DllDebuggerAPI.S_PreReg sLogPreReg = new DllDebuggerAPI.S_PreReg();
             byte[] byTmpBuf;
             //set reg array
-            sLogPreReg.adwRegAdd = new UInt32[384];
-            sLogPreReg.adwRegVal = new UInt32[384];
+            sLogPreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sLogPreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             switch (byMode)
             {
@@ -682,9 +682,9 @@ namespace IxbeZo
             Bit2ByteMTP(buf, byCrcBuf, byMode);
 
             if ((byMode == 1) || (byMode == 3))
-                wCrc = crc16(byCrcBuf, 0, 32, 0xffff); // calculate crc
+                wCrc = crc16(byCrcBuf, 0, 32, CRC_SEED); // calculate crc
             else
-                wCrc = crc16(byCrcBuf, 0, 8, 0xffff); // calculate crc
+                wCrc = crc16(byCrcBuf, 0, 8, CRC_SEED); // calculate crc
 
             return wCrc;
         }
@@ -854,8 +854,8 @@ namespace IxbeZo
             DllDebuggerAPI.S_PreReg sLogPreReg = new DllDebuggerAPI.S_PreReg();
             sLogPreReg.byRegisterNum = 1;
             //set reg array
-            sLogPreReg.adwRegAdd = new UInt32[384];
-            sLogPreReg.adwRegVal = new UInt32[384];
+            sLogPreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sLogPreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             //read0 0xF4(no.2 opt)
             GPLBType0 = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_BIIC_CMD;
@@ -901,8 +901,8 @@ namespace IxbeZo
             DllDebuggerAPI.S_PreReg sLogPreReg = new DllDebuggerAPI.S_PreReg();
             sLogPreReg.byRegisterNum = 1;
             //set reg array
-            sLogPreReg.adwRegAdd = new UInt32[384];
-            sLogPreReg.adwRegVal = new UInt32[384];
+            sLogPreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sLogPreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             //chip erase
             GPLBType1 = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_ERASE;

@@ -97,8 +97,8 @@ namespace IxbeZo
                 sPreReg = new DllDebuggerAPI.S_PreReg();
                 // 384 entries are allocated, but byRegisterNum limits the write to the first two
                 // pairs.
-                sPreReg.adwRegAdd = new uint[384];
-                sPreReg.adwRegVal = new uint[384];
+                sPreReg.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+                sPreReg.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
                 sPreReg.byRegisterNum = 2;
                 //清 cur_spd = 0
                 sPreReg.adwRegAdd[0] = 2;
@@ -108,7 +108,7 @@ namespace IxbeZo
                 sPreReg.adwRegVal[1] = 0;
 
                 byFormatCnt = 1;
-                byAccType = 2;
+                byAccType = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_BIIC_CMD;
                 // Returns 2 when the operation type cannot be set, before any register is written
                 // or the read thread is touched.
                 bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byFormatCnt, byAccType);
@@ -229,7 +229,7 @@ namespace IxbeZo
             {
                 nRet = 0;
             }
-            else if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd != 2)
+            else if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd != SpdCtrlM_I2C)
             {
                 MessageBoxResult msgBoxRet = MessageBox.Show("Please stop motor first and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
                 return (int)E_MstrRetTyp.E_RET_FAIL;

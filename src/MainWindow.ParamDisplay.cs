@@ -215,7 +215,7 @@ namespace IxbeZo
             textBox_WKi.Text = m_sMotorParamCfg.m_sRunCfg.fWKi.ToString();
 
             // 处理PwmOnOffhys
-            if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd == 3)
+            if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd == SpdCtrlM_CLOCK)
                 byBitFlag = m_sMotorParamCfg.m_sRunCfg.byPwmOnoffhysClk;
             else
                 byBitFlag = m_sMotorParamCfg.m_sRunCfg.byPwmOnoffhys;

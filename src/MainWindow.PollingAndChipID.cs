@@ -225,15 +225,15 @@ namespace IxbeZo
             // 64 bytes leaves room for the 36-byte status block read below.
             tS_ByteArrayDef.byStatusBuf = new byte[64];
             
-            byte byFuncType = 1;
-            byte byOptType = 2;
+            byte byFuncType = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_READ;
+            byte byOptType = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_BIIC_CMD;
             bool bEnabled = DllDebuggerAPI.DLL_GPLB32SetOptType(byFuncType, byOptType);
             if (bEnabled == false) return 2;
 
             DllDebuggerAPI.S_PreReg t_S_PreReg;
             t_S_PreReg = new DllDebuggerAPI.S_PreReg();
-            t_S_PreReg.adwRegAdd = new UInt32[384];
-            t_S_PreReg.adwRegVal = new UInt32[384];
+            t_S_PreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            t_S_PreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             ClearStatusReg();
             while (true)
@@ -631,8 +631,8 @@ namespace IxbeZo
             int bStatus = 0;
             DllDebuggerAPI.S_PreReg t_S_PreReg;
             t_S_PreReg = new DllDebuggerAPI.S_PreReg();
-            t_S_PreReg.adwRegAdd = new UInt32[384];
-            t_S_PreReg.adwRegVal = new UInt32[384];
+            t_S_PreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            t_S_PreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
              t_S_PreReg.byRegisterNum=1;
 
@@ -668,8 +668,8 @@ namespace IxbeZo
 
             DllDebuggerAPI.S_PreReg t_S_PreReg;
             t_S_PreReg = new DllDebuggerAPI.S_PreReg();
-            t_S_PreReg.adwRegAdd = new UInt32[384];
-            t_S_PreReg.adwRegVal = new UInt32[384];
+            t_S_PreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            t_S_PreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             t_S_PreReg.byRegisterNum = 2;
             t_S_PreReg.adwRegAdd[0] = 0x36;         //设置I2C地址
@@ -705,8 +705,8 @@ namespace IxbeZo
 
             DllDebuggerAPI.S_PreReg t_S_PreReg;
             t_S_PreReg = new DllDebuggerAPI.S_PreReg();
-            t_S_PreReg.adwRegAdd = new UInt32[384];
-            t_S_PreReg.adwRegVal = new UInt32[384];
+            t_S_PreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            t_S_PreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             t_S_PreReg.byRegisterNum = 2;
 
@@ -759,8 +759,8 @@ namespace IxbeZo
             DllDebuggerAPI.S_PreReg t_S_PreReg;
             t_S_PreReg = new DllDebuggerAPI.S_PreReg();
             t_S_PreReg.byRegisterNum = 2;
-            t_S_PreReg.adwRegAdd = new UInt32[384];
-            t_S_PreReg.adwRegVal = new UInt32[384];
+            t_S_PreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            t_S_PreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             byte byFuncType = byVal;
             byte byOptType = 5;
@@ -790,8 +790,8 @@ namespace IxbeZo
             DllDebuggerAPI.S_PreReg t_S_PreReg;
             t_S_PreReg = new DllDebuggerAPI.S_PreReg();
             t_S_PreReg.byRegisterNum = 2;
-            t_S_PreReg.adwRegAdd = new UInt32[384];
-            t_S_PreReg.adwRegVal = new UInt32[384];
+            t_S_PreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            t_S_PreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             byte byFuncType = 4;
             byte byOptType = 5;
@@ -828,8 +828,8 @@ namespace IxbeZo
             DllDebuggerAPI.S_PreReg t_S_PreReg;
             t_S_PreReg = new DllDebuggerAPI.S_PreReg();
             t_S_PreReg.byRegisterNum = 1;
-            t_S_PreReg.adwRegAdd = new UInt32[384];
-            t_S_PreReg.adwRegVal = new UInt32[384];
+            t_S_PreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            t_S_PreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             byte byFuncType = 5;
             byte byOptType = 5;
@@ -911,8 +911,8 @@ namespace IxbeZo
             DllDebuggerAPI.S_PreReg t_S_PreReg;
             t_S_PreReg = new DllDebuggerAPI.S_PreReg();
 
-            t_S_PreReg.adwRegAdd = new UInt32[384];
-            t_S_PreReg.adwRegVal = new UInt32[384];
+            t_S_PreReg.adwRegAdd = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            t_S_PreReg.adwRegVal = new UInt32[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             bStatus2 = ScanI2CAddrDevID();
 

@@ -40,9 +40,9 @@ namespace IxbeZo
         //EFuse信息 data
         public byte[] m_byEfuseArr = new byte[64];//0-567个比特
         public byte[] m_byREfuseArr = new byte[64];//0-567个比特
-        public byte[] m_byWEfuseBitArr = new byte[1024]; //Efuse bit值
-        public byte[] m_byREfuseBitArr = new byte[1024]; //Efuse bit值
-        public byte[] m_byAdminREfuseBitArr = new byte[1024]; //Efuse bit值
+        public byte[] m_byWEfuseBitArr = new byte[DllDebuggerAPI.MAX_EFUSE_NUM]; //Efuse bit值
+        public byte[] m_byREfuseBitArr = new byte[DllDebuggerAPI.MAX_EFUSE_NUM]; //Efuse bit值
+        public byte[] m_byAdminREfuseBitArr = new byte[DllDebuggerAPI.MAX_EFUSE_NUM]; //Efuse bit值
 
         DllDebuggerAPI.S_PreReg sPreReg = new DllDebuggerAPI.S_PreReg();//起一个0x00地址开始,能够连续下载32个16bit值
         DllDebuggerAPI.S_PreReg sPreRReg = new DllDebuggerAPI.S_PreReg();//起一个0x00地址开始,能够连续读取32个16bit值
@@ -167,7 +167,7 @@ namespace IxbeZo
             // The bit arrays hold one byte per e-fuse bit, 1024 in total, while the byte arrays
             // above hold 64 packed bytes. They are cleared explicitly even though new arrays
             // already start at zero.
-            for (i = 0; i < 1024; i++) // Efuse共有1024bit
+            for (i = 0; i < DllDebuggerAPI.MAX_EFUSE_NUM; i++) // Efuse共有1024bit
             {
                 m_byWEfuseBitArr[i] = 0;
                 m_byREfuseBitArr[i] = 0;
@@ -201,17 +201,17 @@ namespace IxbeZo
 
             ///初始化sPreReg变量
             sPreReg.byRegisterNum = 32;
-            sPreReg.adwRegAdd = new uint[384];
-            sPreReg.adwRegVal = new uint[384];
+            sPreReg.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sPreReg.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             sPreRReg.byRegisterNum = 32;
-            sPreRReg.adwRegAdd = new uint[384];
-            sPreRReg.adwRegVal = new uint[384];
+            sPreRReg.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sPreRReg.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             // The config register block gets the same 384-entry buffers but no byRegisterNum here.
             // The count has to be set before each use.
-            sPreCcfgReg.adwRegAdd = new uint[384];
-            sPreCcfgReg.adwRegVal = new uint[384];
+            sPreCcfgReg.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
+            sPreCcfgReg.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
 
             commonConfigSetting = new FileScriptParser();
             i32DevChangeFlag = 1;

@@ -184,7 +184,7 @@ namespace IxbeZo
             // and the field not chosen keeps its old value. The same index is stored as
             // bySpdCtrlMd in the Other section.
             byte byItem = (byte)comboBox_SpdCtrlMD.SelectedIndex;
-            if (byItem == 0x03)
+            if (byItem == SpdCtrlM_CLOCK)
             {
                 if (radioButton_PwmOnOffhys0.IsChecked == true)
                     m_sMotorParamCfg.m_sRunCfg.byPwmOnoffhysClk = 0x00;

@@ -63,13 +63,13 @@ namespace IxbeZo
         /// X values (input duty, in percent) of the curve points. GetPointXArray hands out this
         /// same array, so callers fill it in place and the next render picks up their values.
         /// </summary>
-        public float[] m_fTableCurveDuty = new float[10];
+        public float[] m_fTableCurveDuty = new float[MAX_BUF_SIZE];
         /// <summary>
         /// Y values of the curve points: speed, current or output duty, depending on the control
         /// mode. Each is scaled against fStopVLowVRangeMax, not against the largest value in the
         /// table.
         /// </summary>
-        public float[] m_fTableCurvesRPM = new float[10];
+        public float[] m_fTableCurvesRPM = new float[MAX_BUF_SIZE];
         /// <summary>
         /// Number of points in use. The drawing loops read indices up to m_i32Cnt - 1, plus i + 2
         /// inside the loop, so this must stay small enough for both arrays.
