@@ -48,11 +48,10 @@ namespace IxbeZo
             {
                 if (passwordBox_Super.Password == password)
                 {
-                    SpecialSettingWindow _SpecialSettingWindow = new SpecialSettingWindow();
+                    fSpecialSettingWindow = new SpecialSettingWindow();
                     // Seeds the dialog with the main window's current configuration. Edited values
                     // come back only through PassValuesEvent.
-                    _SpecialSettingWindow.m_sSpecialParamCfg = mainWindow.m_sMotorParamCfg;
-                    fSpecialSettingWindow = _SpecialSettingWindow;
+                    fSpecialSettingWindow.m_sSpecialParamCfg = mainWindow.m_sMotorParamCfg;
 
                     // Subscribe before ShowDialog, because ShowDialog blocks until the dialog
                     // closes.

@@ -23,32 +23,22 @@ namespace IxbeZo
             gridCLCurve.Children.Add(fOCDrawingElement8215);
             ushort wStopVLow = 1440;
             ushort wStopVRange = 360;
-            byte fStopSminDutyHyster = 1;
             float fVLowHyster = 12;
-            byte fMotorVLowVRatioSel = 1;
             // Sum of the two fixed stop values: 360 + 1440 = 1800. It is handed to the chart as
             // wStopVLowVRange in every mode.
             ushort wLowVRange = (ushort)(wStopVRange + wStopVLow);
-            byte byExist_VLowVRange = (byte)(fVLowHyster + fStopSminDutyHyster);
-            float fLowVRange = wLowVRange * (float)(5 / 4.0f);
             int numDot = 0;
 
             byte controlMode = m_sMotorParamCfg.m_sStartCfg.byControlMode;
             byte pwmOffDis = m_sMotorParamCfg.m_sOhterCfg.byPwmOffDis;
             byte curveEnSpd = m_sMotorParamCfg.m_sOhterCfg.byCurveEnSpd;
             byte pwmRevEn = m_sMotorParamCfg.m_sOhterCfg.byPwmRevEn;
-            byte byXON0 = m_sMotorParamCfg.m_sTargetSpdCurve.byXON0;
-            byte byX_ON = m_sMotorParamCfg.m_sTargetSpdCurve.byX_ON;
             ushort wMinSpeed = m_sMotorParamCfg.m_sTargetSpdCurve.wMinSpeed;
             ushort wMaxSpeed = m_sMotorParamCfg.m_sTargetSpdCurve.wMaxSpeed;
             float fMinCurrent = m_sMotorParamCfg.m_sTargetSpdCurve.fMinCurrent;
             float fMaxCurrent = m_sMotorParamCfg.m_sTargetSpdCurve.fMaxCurrent;
             byte byYMaxSel = m_sMotorParamCfg.m_sTargetSpdCurve.byYMaxSel;
             byte byPwmX98En = m_sMotorParamCfg.m_sTargetSpdCurve.byPwmX98En;
-            byte byY_ON = m_sMotorParamCfg.m_sTargetSpdCurve.byY_ON;
-            byte byY_25 = m_sMotorParamCfg.m_sTargetSpdCurve.byY_25;
-            byte byY_50 = m_sMotorParamCfg.m_sTargetSpdCurve.byY_50;
-            byte byY_75 = m_sMotorParamCfg.m_sTargetSpdCurve.byY_75;
 
             // float.Parse uses the current culture and throws FormatException if a text block is
             // empty or not a number. A bad field therefore stops the whole curve from being built.
@@ -61,7 +51,6 @@ namespace IxbeZo
             float fRPM_75 = float.Parse(textBlock_Y75.Text);
 
             float fVStopRPM;
-            string formatFVStopRPM;
             float fDuty100 = 100;
             float fCurSel_YMax;
             float fCurStep;
@@ -77,9 +66,8 @@ namespace IxbeZo
             // Format and Parse both use the current culture, so the value survives the text round
             // trip whatever the decimal separator is.
             fVStopRPM = (float)(byYMaxSel * 1.7857142857142858);
-            formatFVStopRPM = string.Format("{0:F3}", fVStopRPM);
-            fVStopRPM = float.Parse(formatFVStopRPM);
-            fVStopRPM = (float)(100 - fVStopRPM);
+            fVStopRPM = float.Parse(string.Format("{0:F3}", fVStopRPM));
+            fVStopRPM = 100 - fVStopRPM;
 
             // Current-mode level at the 98 % point: 1.1 * fMaxCurrent - byYMaxSel * 0.025 *
             // fMaxCurrent. Example: fMaxCurrent = 10 and byYMaxSel = 8 give 11 - 2 = 9.
@@ -87,7 +75,7 @@ namespace IxbeZo
             fCurSel_YMax = (float)(byYMaxSel * fYMaxVal);
             fCurStep = (float)(fMaxCurrent * 0.10);
             fCurTop = (float)(fMaxCurrent + fCurStep);
-            fCurSel_YMax = (float)(fCurTop - fCurSel_YMax);
+            fCurSel_YMax = fCurTop - fCurSel_YMax;
 
             // Other-mode level at the 98 % point, in whole numbers. Each ushort cast truncates.
             // Example: wMaxSpeed = 3200 and byYMaxSel = 8 give step 50 (3200/64) and top 3400
@@ -119,53 +107,53 @@ namespace IxbeZo
                     // the axis.
                     fOCDrawingElement8215.m_fTableCurvesRPM[i] = 0;
                     if (pwmRevEn == 0)
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)fDuty_ON;
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty_ON;
                     else
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - fDuty_ON);
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - fDuty_ON;
                     i++;
                 }
                 else
                 {
                     // With pwmOffDis set, the curve starts at fRPM_ON already at duty 0 (or 100
                     // when reversed), so there is no zero stretch before turn-on.
-                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fRPM_ON;
+                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = fRPM_ON;
                     if (pwmRevEn == 0)
                         fOCDrawingElement8215.m_fTableCurveDuty[i] = 0;
                     else
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)fDuty100;
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100;
                     i++;
                 }
 
                 if (curveEnSpd == 1)
                 {
-                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fRPM_ON;
+                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = fRPM_ON;
                     if (pwmRevEn == 0)
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)fDuty_ON;
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty_ON;
                     else
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - fDuty_ON);
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - fDuty_ON;
                     i++;
                     // The 25 % point is added only when turn-on is at or below 25 %. Otherwise it
                     // would come before the turn-on point on the duty axis.
                     if (fDuty_ON <= 25)
                     {
-                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fRPM_25;
+                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = fRPM_25;
                         if (pwmRevEn == 0)
                             fOCDrawingElement8215.m_fTableCurveDuty[i] = 25;
                         else
-                            fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - 25);
+                            fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - 25;
                         i++;
                     }
-                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fRPM_50;
+                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = fRPM_50;
                     if (pwmRevEn == 0)
                         fOCDrawingElement8215.m_fTableCurveDuty[i] = 50;
                     else
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - 50);
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - 50;
                     i++;
-                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fRPM_75;
+                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = fRPM_75;
                     if (pwmRevEn == 0)
                         fOCDrawingElement8215.m_fTableCurveDuty[i] = 75;
                     else
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - 75);
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - 75;
                     i++;
 
                     // With byPwmX98En set, the level fVStopRPM starts at 98 % and is held flat up
@@ -173,26 +161,26 @@ namespace IxbeZo
                     if (byPwmX98En == 1)
                     {
                         numDot = 6;
-                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fVStopRPM;
+                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = fVStopRPM;
                         if (pwmRevEn == 0)
                             fOCDrawingElement8215.m_fTableCurveDuty[i] = 98;
                         else
-                            fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - 98);
+                            fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - 98;
                         i++;
-                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fVStopRPM;
+                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = fVStopRPM;
                         if (pwmRevEn == 0)
                             fOCDrawingElement8215.m_fTableCurveDuty[i] = 100;
                         else
-                            fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - 100);
+                            fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - 100;
                     }
                     else
                     {
                         numDot = 5;
-                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fVStopRPM;
+                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = fVStopRPM;
                         if (pwmRevEn == 0)
                             fOCDrawingElement8215.m_fTableCurveDuty[i] = 100;
                         else
-                            fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - 100);
+                            fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - 100;
                     }
                     // This overrides the fixed 5 or 6 set just above. The count follows the points
                     // actually written: start, ON, optional 25, 50, 75, optional 98, and 100,
@@ -205,27 +193,27 @@ namespace IxbeZo
                     // Without the speed curve there are only the start, ON, optional 98 and 100
                     // points. The numDot = 5 here is replaced by i + 1 below, giving 3 or 4.
                     numDot = 5;
-                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fRPM_ON;
+                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = fRPM_ON;
                     if (pwmRevEn == 0)
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)fDuty_ON;
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty_ON;
                     else
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - fDuty_ON);
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - fDuty_ON;
 
                     if (byPwmX98En == 1)
                     {
                         i++;
-                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fVStopRPM;
+                        fOCDrawingElement8215.m_fTableCurvesRPM[i] = fVStopRPM;
                         if (pwmRevEn == 0)
                             fOCDrawingElement8215.m_fTableCurveDuty[i] = 98;
                         else
-                            fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - 98);
+                            fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - 98;
                     }
                     i++;
-                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = (float)fVStopRPM;
+                    fOCDrawingElement8215.m_fTableCurvesRPM[i] = fVStopRPM;
                     if (pwmRevEn == 0)
                         fOCDrawingElement8215.m_fTableCurveDuty[i] = 100;
                     else
-                        fOCDrawingElement8215.m_fTableCurveDuty[i] = (float)(fDuty100 - 100);
+                        fOCDrawingElement8215.m_fTableCurveDuty[i] = fDuty100 - 100;
                     numDot = i + 1;
                 }
                 fOCDrawingElement8215.wStopVLow = wStopVLow;
@@ -257,31 +245,31 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = fMaxCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = fMaxCurrent;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[4] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - 98;
 
                             // With the speed curve enabled, the level at 98-100 % is the derived
                             // fCurSel_YMax instead of fMaxCurrent, so it changes with byYMaxSel.
@@ -289,7 +277,7 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[5] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[5] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[5] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[6] = fCurSel_YMax;
                             // When reversed, the 100 % point is written directly as 0, which is
@@ -306,43 +294,43 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = fMaxCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = fMaxCurrent;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[5] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[5] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[5] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[6] = fCurSel_YMax;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[6] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[6] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[6] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[7] = fCurSel_YMax;
                             if (pwmRevEn == 0)
@@ -362,25 +350,25 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = fMaxCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = fMaxCurrent;
                             if (pwmRevEn == 0)
@@ -395,31 +383,31 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = fMaxCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = fMaxCurrent;
                             if (pwmRevEn == 0)
@@ -444,31 +432,31 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = fMaxCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = fMaxCurrent;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[4] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = fMaxCurrent;
                             if (pwmRevEn == 0)
@@ -483,37 +471,37 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = fMaxCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = fMaxCurrent;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[5] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[5] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[5] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[6] = fMaxCurrent;
                             if (pwmRevEn == 0)
@@ -531,25 +519,25 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = fMaxCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = fMaxCurrent;
                             if (pwmRevEn == 0)
@@ -564,31 +552,31 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = fMaxCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = fMinCurrent;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = fMaxCurrent;
                             if (pwmRevEn == 0)
@@ -627,37 +615,37 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = wMaxSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = wMaxSpeed;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[4] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = wSpdSel_YMax;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[5] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[5] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[5] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[6] = wSpdSel_YMax;
                             if (pwmRevEn == 0)
@@ -672,43 +660,43 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = wMaxSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = wMaxSpeed;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[5] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[5] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[5] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[6] = wSpdSel_YMax;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[6] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[6] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[6] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[7] = wSpdSel_YMax;
                             if (pwmRevEn == 0)
@@ -728,25 +716,25 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = wMaxSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = wMaxSpeed;
                             if (pwmRevEn == 0)
@@ -761,31 +749,31 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = wMaxSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = wMaxSpeed;
                             if (pwmRevEn == 0)
@@ -807,31 +795,31 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = wMaxSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = wMaxSpeed;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[4] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = wMaxSpeed;
                             if (pwmRevEn == 0)
@@ -846,37 +834,37 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = wMaxSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = wMaxSpeed;
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[5] = 98;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[5] = (float)(fDuty100 - 98);
+                                fOCDrawingElement8215.m_fTableCurveDuty[5] = fDuty100 - 98;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[6] = wMaxSpeed;
                             if (pwmRevEn == 0)
@@ -894,25 +882,25 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = wMaxSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = wMaxSpeed;
                             if (pwmRevEn == 0)
@@ -927,31 +915,31 @@ namespace IxbeZo
                             if (pwmRevEn == 0)
                                 fOCDrawingElement8215.m_fTableCurveDuty[0] = 0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[0] = (float)fDuty100;
+                                fOCDrawingElement8215.m_fTableCurveDuty[0] = fDuty100;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[1] = wMaxSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[1] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[1] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[2] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)fDuty_ON0;
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty_ON0;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[2] = (float)(fDuty100 - fDuty_ON0);
+                                fOCDrawingElement8215.m_fTableCurveDuty[2] = fDuty100 - fDuty_ON0;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[3] = 0;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[3] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[3] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[4] = wMinSpeed;
                             if (pwmRevEn == 0)
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)fDuty_ON;
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty_ON;
                             else
-                                fOCDrawingElement8215.m_fTableCurveDuty[4] = (float)(fDuty100 - fDuty_ON);
+                                fOCDrawingElement8215.m_fTableCurveDuty[4] = fDuty100 - fDuty_ON;
 
                             fOCDrawingElement8215.m_fTableCurvesRPM[5] = wMaxSpeed;
                             if (pwmRevEn == 0)

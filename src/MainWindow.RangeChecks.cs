@@ -118,9 +118,9 @@ namespace IxbeZo
             // All three bases are zeroed before CacluCurrenAndSpeedBase runs. This way the limit
             // below always comes from a fresh computation when focus leaves the field, not from a
             // value left over from an earlier handler.
-            m_fMotorVoltageBase = (float)(0);
-            m_fMotorCurrentBase = (float)(0);
-            m_fMotorSpeedBase = (float)(0);
+            m_fMotorVoltageBase = 0;
+            m_fMotorCurrentBase = 0;
+            m_fMotorSpeedBase = 0;
             CacluCurrenAndSpeedBase();
             int nCancel = 0;
             // The rated speed is a quarter of the speed base, truncated toward zero by the cast.
@@ -171,9 +171,9 @@ namespace IxbeZo
         {
             // The bases are zeroed and recomputed here for the same reason as in the lock min
             // speed handler, so the bound follows the current inputs.
-            m_fMotorVoltageBase = (float)(0);
-            m_fMotorCurrentBase = (float)(0);
-            m_fMotorSpeedBase = (float)(0);
+            m_fMotorVoltageBase = 0;
+            m_fMotorCurrentBase = 0;
+            m_fMotorSpeedBase = 0;
             CacluCurrenAndSpeedBase();
             int nCancel = 0;
             // The free speed is the whole speed base, truncated. A base of 6000.9 gives 6000, so
@@ -222,9 +222,9 @@ namespace IxbeZo
         {
             // The bases are recomputed before the current bound is taken, so the check uses the
             // current base and not an earlier result.
-            m_fMotorVoltageBase = (float)(0);
-            m_fMotorCurrentBase = (float)(0);
-            m_fMotorSpeedBase = (float)(0);
+            m_fMotorVoltageBase = 0;
+            m_fMotorCurrentBase = 0;
+            m_fMotorSpeedBase = 0;
             CacluCurrenAndSpeedBase();
             int nCancel = 0;
             // The normal current limit is half the current base. For example, a base of 20.0 gives
@@ -271,9 +271,9 @@ namespace IxbeZo
         private void textBox_LimitSpeed_LostFocus(object sender, RoutedEventArgs e)
         {
             // The bases are recomputed so the speed limit bound follows the current base.
-            m_fMotorVoltageBase = (float)(0);
-            m_fMotorCurrentBase = (float)(0);
-            m_fMotorSpeedBase = (float)(0);
+            m_fMotorVoltageBase = 0;
+            m_fMotorCurrentBase = 0;
+            m_fMotorSpeedBase = 0;
             CacluCurrenAndSpeedBase();
             int nCancel = 0;
             // The largest accepted limit is one below the truncated speed base. A base of 3000.7

@@ -253,7 +253,6 @@ namespace IxbeZo
         /// </summary>
         protected void DrawingSpeedCurve(DrawingContext drawingContext)
         {
-            double columnWidth = Math.Floor(RenderSize.Width / DrawingConstants.Columms);
             double rowHeight = Math.Floor(RenderSize.Height / DrawingConstants.Rows);
 
             // Fields rather than locals, so the plot extents from the last render stay readable on
@@ -1175,7 +1174,6 @@ namespace IxbeZo
         /// </summary>
         protected void DrawingCurrentCurve(DrawingContext drawingContext)
         {
-            double columnWidth = Math.Floor(RenderSize.Width / DrawingConstants.Columms);
             double rowHeight = Math.Floor(RenderSize.Height / DrawingConstants.Rows);
 
             xLineWidth = Math.Floor(RenderSize.Width);
@@ -2017,7 +2015,6 @@ namespace IxbeZo
         protected void DrawingVoltageCurve(DrawingContext drawingContext)
         {
 
-            double columnWidth = Math.Floor(RenderSize.Width / DrawingConstants.Columms);
             double rowHeight = Math.Floor(RenderSize.Height / DrawingConstants.Rows);
 
             xLineWidth = Math.Floor(RenderSize.Width);
@@ -2218,7 +2215,7 @@ namespace IxbeZo
             // Reversed mode keeps this default "100%" text for the right-hand label.
             string strYValue = "100%";
             if (m_byPwmRevEn == 0)
-                strYValue = m_fTableCurveDuty[m_i32Cnt - 1].ToString() + "%"; ;
+                strYValue = m_fTableCurveDuty[m_i32Cnt - 1].ToString() + "%";
 
             textPoint = new Point(xLineWidth - 15, yLineHeight);
             strAxis(drawingContext, strYValue, textPoint);

@@ -10,7 +10,6 @@ namespace IxbeZo
 {
     /// <summary>
     /// SpecialSettingWindow.xaml 的交互逻辑
-    /// 11/02/2013, add window for special register setting
     /// </summary>
     public partial class SpecialSettingWindow : Window
     {
@@ -20,7 +19,6 @@ namespace IxbeZo
         private DateTime dtBeginTime;
         private DateTime dtEndTime;
 
-        // Create for special settings menu page.
         public SpecialSettingWindow()
         {
             InitializeComponent();
@@ -32,7 +30,6 @@ namespace IxbeZo
             mainWindow = ((MainWindow)(App.Current.MainWindow));
         }
 
-        // Create for special settings menu page.
         int InitUserControl()
         {
             return 0;
@@ -45,7 +42,6 @@ namespace IxbeZo
             // Fills every list and selects the current stored values. Setting SelectedIndex fires
             // the SelectionChanged handlers, which write the same value back into
             // m_sSpecialParamCfg.
-            string sValueConvert;
             int i;
 
             // Load Ocp_sel configuration
@@ -141,8 +137,7 @@ namespace IxbeZo
             // Digtst
             for (i = 0; i < 16; i++)
             {
-                sValueConvert = i.ToString();
-                comboBox_DigTest.Items.Add(sValueConvert);
+                comboBox_DigTest.Items.Add(i.ToString());
             }
             comboBox_DigTest.SelectedIndex = m_sSpecialParamCfg.m_eSpecialRegCfg.byDigTst;
             
@@ -247,17 +242,14 @@ namespace IxbeZo
             // Digtst
             for (int i = 0; i < 16; i++)
             {
-                string sValueConvert = i.ToString();
-                comboBox_DigTest.Items.Add(sValueConvert);
+                comboBox_DigTest.Items.Add(i.ToString());
             }
             comboBox_DigTest.SelectedIndex = 0;
 
         }
 
-        //////////////// Create for special settings menu page.
         public ParamStructureDef m_sSpecialParamCfg { get; set; }
         
-        //////////////// Create for special settings menu page.
         private void btn_OK_Click(object sender, RoutedEventArgs e)
         {
             // This must run before args is built, so the values passed on match the controls even
@@ -295,7 +287,6 @@ namespace IxbeZo
             this.Close();       
         }
 
-        //////////////// Create for special settings menu page.
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // The lists are filled on Loaded rather than in the constructor, so the caller has
@@ -303,7 +294,6 @@ namespace IxbeZo
             LoadUserConfigUI();
         }
      
-        //////////////// Create for special settings menu page.
         private void btn_Reset_Click(object sender, RoutedEventArgs e)
         {
             // Clearing must come first because LoadDefaultUI appends. Without it every list would
@@ -312,7 +302,6 @@ namespace IxbeZo
             LoadDefaultUI(); 
         }
 
-        //////////////// Create for special settings menu page.
         bool ClearUIContent()
         {
             comboBox_OcpSel.Items.Clear();
@@ -389,7 +378,6 @@ namespace IxbeZo
             }
         }
 
-        //////////////// Create for reading efuse.
         private void btn_OpenEfuse_Click(object sender, RoutedEventArgs e)
         {
             // A save dialog is used because the efuse contents are written to this file; it is not
@@ -410,7 +398,6 @@ namespace IxbeZo
             }
         }
 
-        //////////////// Create for reading efuse.
         private void btn_ReadEfuse_Click(object sender, RoutedEventArgs e)
         {
             int iRetVal = 0;
@@ -444,8 +431,7 @@ namespace IxbeZo
             label_EfuseStatus.Content = "Status1:80%...";
             // Formats the value as four uppercase hex digits, for example 0x2A becomes "0x002A"
             // and 0x1F3C becomes "0x1F3C".
-            string aaa = string.Format("0x{0:X4}", mainWindow.m_wTgtSrcVal);
-            label_readEfuseAdmin.Content= aaa;
+            label_readEfuseAdmin.Content = string.Format("0x{0:X4}", mainWindow.m_wTgtSrcVal);
             label_EfuseStatus.Content = "Status1:100%.Read efuse successfully";
         }
 
@@ -460,7 +446,6 @@ namespace IxbeZo
             get { return _mainWindow; }
             set { _mainWindow = value; }
         }
-        //////////////// Create for reading registers.
         private void btn_ReadReg_Click_1(object sender, RoutedEventArgs e)
         {
             int iRetVal = 0;
@@ -582,5 +567,5 @@ namespace IxbeZo
         {
             m_sSpecialParamCfg.m_eSpecialRegCfg.byDigTst = (byte)comboBox_DigTest.SelectedIndex;
         }
-    } // class windows control done
+    }
 }

@@ -149,7 +149,6 @@ namespace IxbeZo
             , Brush lineStroke, int lineStrokeThick)
         {
             Canvas canvas = objCanvas as Canvas;
-            double disValue = 0;
             int i = 0;
             int symbol = 1;
             int nTheta = 0;
@@ -224,7 +223,7 @@ namespace IxbeZo
 
             // Marks by position every TextBlock except the value and unit fields, so the
             // collection is not changed while it is enumerated.
-            foreach (var itemCanvas in (objCanvas as Canvas).Children)
+            foreach (var itemCanvas in canvas.Children)
             {
                 if (itemCanvas is TextBlock)
                 {
@@ -414,7 +413,7 @@ namespace IxbeZo
             PathFigure pathFigure = new PathFigure();
             LineSegment segment1 = new LineSegment();
             LineSegment segment2 = new LineSegment();
-            EllipseGeometry pinMid = new EllipseGeometry();
+            EllipseGeometry pinMid;
             EllipseGeometry pinStart = new EllipseGeometry();
 
             //绘制两条直线，组成表盘指针
@@ -461,8 +460,6 @@ namespace IxbeZo
 
         public void SetValue(double value)
         {
-            double maxValue = value;
-
             // A new transform on each call replaces the previous one together with its animation.
             RotateTransform rotateTransform = new RotateTransform();
             rotateTransform.CenterX = m_RadiusX;
@@ -470,12 +467,11 @@ namespace IxbeZo
             indicatorPin.RenderTransform = rotateTransform;
 
             m_AngleCurrent[0] = m_AngleNext[0];
-            maxValue = value;
             // Maps value to rotation angle: with max 100, value 50 gives 50/100 * 300 - 60 = 90,
             // straight up. Values are not clamped, so values outside 0..max rotate past the scale
             // ends. With no maximum yet (0, the parameterless constructor) the needle stays at the
             // scale's start.
-            m_AngleNext[0] = (m_LongPinMaxValue == 0 ? 0 : maxValue / m_LongPinMaxValue) * (m_MaxAngle - m_MinAngle) + m_MinAngle;
+            m_AngleNext[0] = (m_LongPinMaxValue == 0 ? 0 : value / m_LongPinMaxValue) * (m_MaxAngle - m_MinAngle) + m_MinAngle;
 
             // Duration in ms equals degrees moved, so 0 to 90 takes 90 ms, and the needle starts
             // from the previous call's target angle. AccelerationRatio 1 makes it speed up the
