@@ -145,8 +145,7 @@ namespace IxbeZo
                     i32Ret = (int)E_MstrRetTyp.E_RET_DEBUGGER_EXECUTE_FAIL;
                     return i32Ret;
                 }
-                byte byTmp = new byte();
-                byTmp = (byte)sPreCcfgReg.adwRegVal[0];
+                byte byTmp = (byte)sPreCcfgReg.adwRegVal[0];
                 {
                     byTmp &= 0x3f;
                     // Keeps the low 6 bits read back from the board and puts the configured low
@@ -205,11 +204,10 @@ namespace IxbeZo
                 if (m_byCommunicationStatus == 0x01)
                     return (int)E_MstrRetTyp.E_RET_FAIL;
 
-                ProgressBar progressBar1 = new ProgressBar();
                 // Index 6 is the progress bar because of the order items were added above: Device,
                 // Debugging, time label, time value, ellipse, motor status, progress bar. Adding
                 // or reordering status bar items before it makes this cast return null.
-                progressBar1 = statusBar1.Items.GetItemAt(6) as ProgressBar;
+                ProgressBar progressBar1 = statusBar1.Items.GetItemAt(6) as ProgressBar;
                 Duration pb1duration = new Duration(TimeSpan.FromSeconds(1));
                 DoubleAnimation du1animation = new DoubleAnimation(70, pb1duration);
                 progressBar1.BeginAnimation(ProgressBar.ValueProperty, du1animation);
@@ -262,8 +260,7 @@ namespace IxbeZo
                 if (i32Ret != (int)E_MstrRetTyp.E_RET_SUCCESS)
                     return i32Ret;
 
-                ProgressBar progressBar2 = new ProgressBar();
-                progressBar2 = statusBar1.Items.GetItemAt(6) as ProgressBar;
+                ProgressBar progressBar2 = statusBar1.Items.GetItemAt(6) as ProgressBar;
                 Duration pb2duration = new Duration(TimeSpan.FromSeconds(1));
                 DoubleAnimation da2animation = new DoubleAnimation(90, pb2duration);
                 progressBar2.BeginAnimation(ProgressBar.ValueProperty, da2animation);
@@ -272,8 +269,7 @@ namespace IxbeZo
                 progressBar2.ToolTip = da2content;
                 statusBar1.Items.Refresh();
 
-                byte byTemp = 1;
-                byTemp = m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd;
+                byte byTemp = m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd;
                 // Any speed control mode other than 2 needs bit 0 of register 4 cleared. This is
                 // done as a read-modify-write so the other bits keep the values read from the
                 // board.
@@ -305,8 +301,7 @@ namespace IxbeZo
                         return (int)E_MstrRetTyp.E_RET_DEBUGGER_EXECUTE_FAIL;
                     }
                 }
-                ProgressBar progressBar3 = new ProgressBar();
-                progressBar3 = statusBar1.Items.GetItemAt(6) as ProgressBar;
+                ProgressBar progressBar3 = statusBar1.Items.GetItemAt(6) as ProgressBar;
                 Duration duration3 = new Duration(TimeSpan.FromSeconds(1));
                 DoubleAnimation da3animation = new DoubleAnimation(100, duration3);
                 progressBar3.BeginAnimation(ProgressBar.ValueProperty, da3animation);
@@ -329,7 +324,7 @@ namespace IxbeZo
                 if (bw.IsBusy == false)
                 {
                     timer.Start();
-                    bw.RunWorkerAsync((int)i32OptVal);
+                    bw.RunWorkerAsync(i32OptVal);
                 }
                 #endregion
 

@@ -127,10 +127,9 @@ namespace IxbeZo
                 statusBar1.Items.Add(p1);
               
                 dtBeginTime = DateTime.Now;
-                ProgressBar p2 = new ProgressBar();
                 // Item 6 is the progress bar added just above; the order of status bar items is
                 // fixed, and index 3 is the elapsed-time text block used later.
-                p2 = ((ProgressBar)statusBar1.Items.GetItemAt(6));
+                ProgressBar p2 = ((ProgressBar)statusBar1.Items.GetItemAt(6));
                 Duration duration2 = new Duration(TimeSpan.FromSeconds(1));
                 DoubleAnimation doubleanimation = new DoubleAnimation(40, duration2);
                 p2.BeginAnimation(ProgressBar.ValueProperty, doubleanimation);
@@ -150,8 +149,8 @@ namespace IxbeZo
                 sPreReg.byRegisterNum = 0x22;
                 for (i = 0; i < sPreReg.byRegisterNum; i++)
                 {
-                    sSrcPreReg.adwRegAdd[i] = (ushort)0;
-                    sSrcPreReg.adwRegVal[i] = (ushort)0;
+                    sSrcPreReg.adwRegAdd[i] = 0;
+                    sSrcPreReg.adwRegVal[i] = 0;
                 }
 
                 #region read efuse
@@ -165,10 +164,9 @@ namespace IxbeZo
                 sSrcPreReg.adwRegAdd[0] = 0xF4;
                 sSrcPreReg.adwRegVal[0] = 0;
 
-                // This first read of register 0xF4 runs with mode 2/1; its value, byTmp, is not
+                // This first read of register 0xF4 runs with mode 2/1; its value is not
                 // used further below.
                 iRet = DllDebuggerAPI.DLL_FT8215CmdPassThrough(0, ref sSrcPreReg);
-                byte byTmp = (byte)sSrcPreReg.adwRegVal[0];
 
                 byMode1 = (byte)DllDebuggerAPI.enFT_GPLB32_CFG_RW.enFT_GPLB32_CFG_BFLASH_READ;
                 byte byMode2 = (byte)DllDebuggerAPI.enFT_GPLB32_CMD.enFT_GPLB32_LBIC_CMD;
@@ -184,8 +182,8 @@ namespace IxbeZo
                 ushort wStartAddr = 0;
                 ushort wStart = 0x200;
 
-                sSrcPreReg.adwRegAdd[0] = (uint)wStartAddr;     //read bflash
-                sSrcPreReg.adwRegVal[0] = (uint)wLength;
+                sSrcPreReg.adwRegAdd[0] = wStartAddr;     //read bflash
+                sSrcPreReg.adwRegVal[0] = wLength;
                 iRet = DllDebuggerAPI.DLL_FT8215CmdPassThrough(0, ref sSrcPreReg);
                 if (0 != iRet)
                 {
@@ -238,16 +236,13 @@ namespace IxbeZo
 
                 // Shows the span as hh:mm:ss.ff.
                 string strFull5Time = eTime.ToString(@"hh\:mm\:ss\.ff");
-                TextBlock tbeTime = new TextBlock();
-                tbeTime.Text = strFull5Time;
 
-                tbeTime = ((TextBlock)statusBar1.Items.GetItemAt(3));
+                TextBlock tbeTime = ((TextBlock)statusBar1.Items.GetItemAt(3));
                 tbeTime.Text = strFull5Time;
 
                 statusBar1.Items.Refresh();
 
-                ProgressBar p3 = new ProgressBar();
-                p3 = ((ProgressBar)statusBar1.Items.GetItemAt(6));
+                ProgressBar p3 = ((ProgressBar)statusBar1.Items.GetItemAt(6));
                 Duration duration3 = new Duration(TimeSpan.FromSeconds(1));
                 DoubleAnimation doubleanimation3 = new DoubleAnimation(100, duration3);
                 p3.BeginAnimation(ProgressBar.ValueProperty, doubleanimation3);
@@ -287,8 +282,8 @@ namespace IxbeZo
 
             for (i = 0; i < sSrcPreReg.byRegisterNum; i++)
             {
-                sSrcPreReg.adwRegAdd[i] = (ushort)0;
-                sSrcPreReg.adwRegVal[i] = (ushort)0;
+                sSrcPreReg.adwRegAdd[i] = 0;
+                sSrcPreReg.adwRegVal[i] = 0;
             }
             //-----------------init empty readback buffer--------------
             for (int k = 0; k < DllDebuggerAPI.MAX_EFUSE_NUM; k++)
@@ -462,8 +457,6 @@ namespace IxbeZo
         public int LogEfuse2Bin(string strUserFilePath)
         {
             int iRet = 0;
-            ushort i16CheckSum = 0;
-            i16CheckSum = m_wTgtSrcVal;
                        //for debug error...
             iRet = WriteEfuse2Bin(true, m_byAdminREfuseBitArr, strUserFilePath);
 
@@ -525,7 +518,7 @@ namespace IxbeZo
             }
         }
 
-        private int DoOpenOperation(string strTmp)
+        private int DoOpenOperation(string strFile)
         {
             ushort i16TargetCRC = 0;
             int iLdStart = 128;
@@ -535,7 +528,6 @@ namespace IxbeZo
             byte byDebugStyle = 7;     //writing mode
             string strTmpEdit;
             int iRet = 0;
-            string strFile = strTmp;
 
             // With the write flag false, WriteEfuse2Bin fills m_byREfuseBitArr in place; it
             // returns 2 for any file not exactly 1024 bytes and 1 on an I/O error, in which case
@@ -653,14 +645,13 @@ namespace IxbeZo
         private int WriteEfuse2Bin(bool bWriteFlag, byte[] pbyDataBuf, string strFilePath)
         {
             int iRet = 0;
-            string strUserFilePath = strFilePath;
             try
             {
                 if (bWriteFlag == true)
                 {
                     // Create truncates an existing file, so it holds only the buffer written; the
                     // using blocks close the file on every path.
-                    using (FileStream fs = new FileStream(strUserFilePath, FileMode.Create))
+                    using (FileStream fs = new FileStream(strFilePath, FileMode.Create))
                     using (BinaryWriter ws = new BinaryWriter(fs))
                     {
                         if (pbyDataBuf == null)
@@ -675,14 +666,13 @@ namespace IxbeZo
                 }
                 else
                 {
-                    FileStream fs = new FileStream(strUserFilePath, FileMode.Open);
+                    FileStream fs = new FileStream(strFilePath, FileMode.Open);
                     BinaryReader rs = new BinaryReader(fs);
                     // Only an exact 1024-byte file is accepted; the buffer is filled in place and
                     // is assumed to be at least that long.
                     if (fs.Length == DllDebuggerAPI.MAX_EFUSE_NUM)
                     {
-                        byte[] pbyTmp = pbyDataBuf;
-                        rs.Read(pbyTmp, 0, (int)fs.Length);
+                        rs.Read(pbyDataBuf, 0, (int)fs.Length);
                         iRet = 0;
                     }
                     else
@@ -708,16 +698,11 @@ namespace IxbeZo
             byte u8Tmp = Convert.ToByte(strTmpEdit, 16);
             m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = u8Tmp;
 
-            byte bySlvAdd = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId;
-            byte byUvloVal = m_sMotorParamCfg.m_eSpecialRegCfg.byUvloDis;
 
             strTmpEdit = textBox_UID1.Text;
             u8Tmp = Convert.ToByte(strTmpEdit, 16);
             m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1 = u8Tmp;
             
-            int iRemainder=0;
-            int iShangNum=0;
-		    iShangNum = 32;
 
             if (0 != iRet)
                 return iRet;

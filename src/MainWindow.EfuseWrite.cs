@@ -147,10 +147,9 @@ namespace IxbeZo
                 sPreReg_temp.adwRegVal[iRegCnt] = 0x00;
             }
 
-            ProgressBar prg2 = new ProgressBar();
             // Index 6 is the progress bar added above. Reordering the status bar items breaks this
             // cast and the reads at index 3 and 6 below.
-            prg2 = (ProgressBar)statusBar1.Items.GetItemAt(6);
+            ProgressBar prg2 = (ProgressBar)statusBar1.Items.GetItemAt(6);
             Duration duration2 = new Duration(TimeSpan.FromSeconds(1));
             DoubleAnimation myDoubleAnimation2 = new DoubleAnimation(60.0, duration2);
             prg2.BeginAnimation(ProgressBar.ValueProperty, myDoubleAnimation2);
@@ -461,15 +460,12 @@ namespace IxbeZo
             // Shows the span as "hh:mm:ss.ff", for example "00:00:03.25".
             String time = timeSpan.ToString(@"hh\:mm\:ss\.ff");
 
-            TextBlock statusDeviceTime = new TextBlock();
-            statusDeviceTime.Text = time;
-            statusDeviceTime = (TextBlock)statusBar1.Items.GetItemAt(3);
+            TextBlock statusDeviceTime = (TextBlock)statusBar1.Items.GetItemAt(3);
             statusDeviceTime.Text = time;
             statusBar1.Items.Refresh();
 
             //add downloading status
-            ProgressBar prg80 = new ProgressBar();
-            prg80 = (ProgressBar)statusBar1.Items.GetItemAt(6);
+            ProgressBar prg80 = (ProgressBar)statusBar1.Items.GetItemAt(6);
             Duration duration80 = new Duration(TimeSpan.FromSeconds(1));
             DoubleAnimation myDoubleAnimation80 = new DoubleAnimation(80, duration80);
             prg80.BeginAnimation(ProgressBar.ValueProperty, myDoubleAnimation80);
@@ -502,8 +498,7 @@ namespace IxbeZo
                 m_wDownloadFlag = 1;
                 this.textBox_PassedCnt.Text = m_dwPassCnt.ToString();
                 //add downloading status
-                ProgressBar prg100 = new ProgressBar();
-                prg100 = (ProgressBar)statusBar1.Items.GetItemAt(6);
+                ProgressBar prg100 = (ProgressBar)statusBar1.Items.GetItemAt(6);
                 Duration duration100 = new Duration(TimeSpan.FromSeconds(1));
                 DoubleAnimation myDoubleAnimation100 = new DoubleAnimation(100, duration100);
                 prg100.BeginAnimation(ProgressBar.ValueProperty, myDoubleAnimation100);
