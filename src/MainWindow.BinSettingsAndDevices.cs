@@ -51,19 +51,9 @@ namespace IxbeZo
 
             int i;
 
-            DllDebuggerAPI.S_PreReg sPreRegTmp = new DllDebuggerAPI.S_PreReg();
-            sPreRegTmp.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
-            sPreRegTmp.adwRegVal = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
-
             // 34 registers are used: the 32 configuration bytes start at register index 3, so
             // indices 3..34 are read below.
             sPreReg.byRegisterNum = 34;
-
-            for (i = 0; i < sPreReg.byRegisterNum; i++)
-            {
-                sPreRegTmp.adwRegAdd[i] = 0;
-                sPreRegTmp.adwRegVal[i] = 0;
-            }
 
             byte I2CBytes = 32;
 
@@ -127,10 +117,9 @@ namespace IxbeZo
                 label_SrcCrc.Content = strNewCRC;
 
             bool bWriteFlag = true;
-            string strFile = m_strWriteBinFile;
             // bWriteFlag is passed as true. A non-zero result leaves the I2C address label
             // unchanged and the timer stopped.
-            nReturnValue = WriteEfuse2Bin(bWriteFlag, m_byWEfuseBitArr, strFile);
+            nReturnValue = WriteEfuse2Bin(bWriteFlag, m_byWEfuseBitArr, m_strWriteBinFile);
 
             if (nReturnValue != 0)
             {
@@ -291,8 +280,8 @@ namespace IxbeZo
             // wFactor2 is the divisor and wFactor1 the full-scale value. They are converted to
             // float first so the division is not done in integers; otherwise 25/32 would give 0.
             float fDivisor = wFactor2;
-            float fScale = (float)(wFactor1 / fDivisor);
-            float fdecimalNum = (float)(fScale * wSliderVal);
+            float fScale = wFactor1 / fDivisor;
+            float fdecimalNum = fScale * wSliderVal;
 
             txbBlk.Text = String.Format("{0:F3}", fdecimalNum);
 
@@ -797,7 +786,7 @@ namespace IxbeZo
                                 eps.VerticalAlignment = VerticalAlignment.Center;
                                 eps.Width = 12;
                                 eps.Height = 12;
-                                eps.Fill = (Brush)Brushes.Gray;
+                                eps.Fill = Brushes.Gray;
                                 statusBar1.Items.Add(eps);
 
                                 // Motor status, fault status and speed are cleared so the display
@@ -806,7 +795,7 @@ namespace IxbeZo
                                 m_byFaultStatus = 0;
                                 m_wRunningSpeed = 0;
 
-                                this.flagEllipse.Fill = (Brush)Brushes.Gray;
+                                this.flagEllipse.Fill = Brushes.Gray;
 
                                 TextBlock tb5 = new TextBlock();
                                 tb5.Width = 80;

@@ -55,8 +55,6 @@ namespace IxbeZo
             byte byNewSingle = m_sMotorParamCfg.m_eSpecialRegCfg.byNewSingle;
             byte byDigTst = m_sMotorParamCfg.m_eSpecialRegCfg.byDigTst;
             byte byCurveEnSpd = m_sMotorParamCfg.m_sOhterCfg.byCurveEnSpd;
-            byte byFgMul = m_sMotorParamCfg.m_sOhterCfg.byFgMul;
-            byte byFgDiv = m_sMotorParamCfg.m_sOhterCfg.byFgDiv;
             byte byFgIdleSet = m_sMotorParamCfg.m_sOhterCfg.byFgIdleSet;
             byte byFgSet = m_sMotorParamCfg.m_sOhterCfg.byFgSet;
             byte byFgRd = m_sMotorParamCfg.m_sOhterCfg.byFgRd;
@@ -99,9 +97,7 @@ namespace IxbeZo
             byte bySin = m_sMotorParamCfg.m_sFocParamCfg.byStaSin;
             byte byAtanEn = m_sMotorParamCfg.m_sFocParamCfg.byAtanEn;
             byte bySpeedVSet = m_sMotorParamCfg.m_sExtendCfg.bySpeedVSet;
-            byte byFanDaBs = m_sMotorParamCfg.m_sMotorParamHwCfg.byFanDaBeiShu;
-            byte byVSource = m_sMotorParamCfg.m_sExtendCfg.byVRefSel;
-            m_byEfuseArr[idx + 1] = (byte)((bySin << 7) + (byAtanEn << 6) + ((bySpeedVSet & 0x03) << 4) + ((byFanDaBs & 0x03) << 2) + (byVSource));
+            m_byEfuseArr[idx + 1] = (byte)((bySin << 7) + (byAtanEn << 6) + ((bySpeedVSet & 0x03) << 4) + ((byFanDaBeiShu & 0x03) << 2) + (byptVref));
             m_byEfuseArr[idx + 2] = (byte)((byRpdAlignEn << 6) + (byIsdBrakeEn << 5) + (byRsdEn << 4) + ((byControlMode & 0x03) << 2) + (bySpdCtrlMd & 0x03));
 
             // This must run before byte idx+3 is packed. The forced SMP mode 2 applies only to
@@ -194,12 +190,12 @@ namespace IxbeZo
 
             // Float arithmetic, as in CacluCurrenAndSpeedBase. For example, 1000 Hz with 4 pole
             // pairs gives 15000 rpm and with 7 gives 8571.43. Zero pole pairs gives infinity.
-            float fMotorSpeedBase = (float)(60.0f * wFreqBase / byJiDuiShu);
+            float fMotorSpeedBase = 60.0f * wFreqBase / byJiDuiShu;
             m_fMotorSpeedBase = fMotorSpeedBase;
 
             // The speed is normalized to the speed base in Q15. Bits 9 and up give steps of 1/64,
             // and the result is capped to 15 to fit a nibble.
-            float LockMinSpeed = (float)(m_sMotorParamCfg.m_sProtectCfg.wLockMinSpeed / fMotorSpeedBase);
+            float LockMinSpeed = m_sMotorParamCfg.m_sProtectCfg.wLockMinSpeed / fMotorSpeedBase;
             uint u32LockMinSpeed = GetQFamatVal(LockMinSpeed, 15);
             byte LockMinSpeedH = (byte)((u32LockMinSpeed >> 9) & 0x3f);
             if (LockMinSpeedH >= 0x0f)
@@ -207,7 +203,7 @@ namespace IxbeZo
                 LockMinSpeedH = 0x0f;
             }
 
-            float LocMaxSpeed = (float)(m_sMotorParamCfg.m_sProtectCfg.wLocMaxSpeed / fMotorSpeedBase);
+            float LocMaxSpeed = m_sMotorParamCfg.m_sProtectCfg.wLocMaxSpeed / fMotorSpeedBase;
             uint u32LocMaxSpeed = GetQFamatVal(LocMaxSpeed, 15);
             // Shifting right by 10 gives steps of 1/32 of the speed base, capped to 15 for the
             // upper nibble.
@@ -232,14 +228,12 @@ namespace IxbeZo
             }
             else if (u32LpNorhCurrent >= 0x400)
             {
-                lp_Norh_Current = (byte)(8 + (byte)((u32LpNorhCurrent >> 10) & 0x07));
+                lp_Norh_Current = (byte)(8 + ((u32LpNorhCurrent >> 10) & 0x07));
             }
             else
             {
                 lp_Norh_Current = (byte)((u32LpNorhCurrent >> 7) & 0x07);
             }
-
-            uint u32LpNorhCurrentClk = u32LpNorhCurrent;
 
             byte byLockEmfThd = m_sMotorParamCfg.m_sProtectCfg.byLockEmfThd;
             float fLockEmf = m_sMotorParamCfg.m_sProtectCfg.fLockEmf;
@@ -260,7 +254,7 @@ namespace IxbeZo
             float motorTs = 4e-05f;
             // The fixed step motorTs is shared by K1, K2, K3 and the ATO Ki. Changing it
             // changes all four gains.
-            float fKTemp = (float)(motorLs / (motorLs + motorRs * motorTs));
+            float fKTemp = motorLs / (motorLs + motorRs * motorTs);
             targetK1 = GetQFamatVal(fKTemp, 15);
             // Small gains are raised to 16 instead of failing, so only the upper limit can reject
             // the configuration.
@@ -279,7 +273,7 @@ namespace IxbeZo
             targetK1 = (byte)(targetK1 >> 8);
             //k2
             uint targetK2 = 0;
-            float fKTemp2 = (float)(motorTs / (motorLs + motorRs * motorTs) * (pt_vs_max / p_rtoi_gain));
+            float fKTemp2 = motorTs / (motorLs + motorRs * motorTs) * (pt_vs_max / p_rtoi_gain);
             targetK2 = GetQFamatVal(fKTemp2, 13);
             if (targetK2 < 16)
             {
@@ -298,7 +292,7 @@ namespace IxbeZo
             uint targetK3 = 0;
             float fFanDianDongShi = m_sMotorParamCfg.m_sMotorParamHwCfg.fFanDianDongShi;
             float BackEmfV = (float)((fMotorSpeedBase * fFanDianDongShi) / 1000.0);
-            float fKTemp3 = (float)(motorTs / (motorLs + motorRs * motorTs) * (BackEmfV / p_rtoi_gain));
+            float fKTemp3 = motorTs / (motorLs + motorRs * motorTs) * (BackEmfV / p_rtoi_gain);
             targetK3 = GetQFamatVal(fKTemp3, 15);
             if (targetK3 < 16)
             {
@@ -453,7 +447,7 @@ namespace IxbeZo
             {
                 wLimitSpeed = (ushort)(fMotorSpeedBase - 1.0f);
             }
-            byte u8LimitSpeed = (byte)(256.0f * (float)(wLimitSpeed / fMotorSpeedBase));
+            byte u8LimitSpeed = (byte)(256.0f * (wLimitSpeed / fMotorSpeedBase));
             m_byEfuseArr[idx + 22] = u8LimitSpeed;
 
             float fAtoBw = m_sMotorParamCfg.m_sFocParamCfg.fAtoBw;
@@ -524,13 +518,13 @@ namespace IxbeZo
             float dminus = (float)((10.68141450881958 * wEbw * motorLs - motorRs) * p_rtoi_gain / pt_vs_max);
             // Both observer terms are Q11 and use the same 8-bit float code as the ATO values.
             uint udminus = GetQFamatVal(dminus, 11);
-            float for_q = (float)(cst_2PI * wEbw * cst_2PI * wEbw * motorLs * motorTs * p_rtoi_gain / pt_vs_max);
+            float for_q = cst_2PI * wEbw * cst_2PI * wEbw * motorLs * motorTs * p_rtoi_gain / pt_vs_max;
             uint uforq = GetQFamatVal(for_q, 11);
             byte ubDminus = 0;
             byte ubFor_q = 0;
             if (udminus < 1)
             {
-                ubDminus = (byte)(1);
+                ubDminus = 1;
             }
             else if (udminus < 0x40)
             {
@@ -554,7 +548,7 @@ namespace IxbeZo
             }
             if (uforq < 1)
             {
-                ubFor_q = (byte)(1);
+                ubFor_q = 1;
             }
             else if (uforq < 0x40)
             {
@@ -632,8 +626,8 @@ namespace IxbeZo
                 {
                     m_byEfuseArr[idx + 28] = (byte)(((byXON0 & 0x0f) << 4) + ((byX_ON >> 2) & 0x0f));
                 }
-                m_byEfuseArr[idx + 29] = (byte)((u16MinSpeedData << 1) + (byte)((byXON0 >> 4) & 0x01));
-                m_byEfuseArr[idx + 30] = (byte)((u16MaxSpeedData << 4) + (byte)((u16MinSpeedData >> 7) & 0x0F));
+                m_byEfuseArr[idx + 29] = (byte)((u16MinSpeedData << 1) + ((byXON0 >> 4) & 0x01));
+                m_byEfuseArr[idx + 30] = (byte)((u16MaxSpeedData << 4) + ((u16MinSpeedData >> 7) & 0x0F));
                 // The low 4 bits of the maximum are in the upper nibble of byte idx+30, and bits
                 // 4–11 are here.
                 m_byEfuseArr[idx + 31] = (byte)((u16MaxSpeedData >> 4) & 0xff);
@@ -653,8 +647,8 @@ namespace IxbeZo
                     u16MinSpeedData = 2047;
                 }
                 m_byEfuseArr[idx + 28] = (byte)(((byXON0 & 0x0f) << 4) + ((byX_ON >> 2) & 0x0f));
-                m_byEfuseArr[idx + 29] = (byte)((u16MinSpeedData << 1) + (byte)((byXON0 >> 4) & 0x01));
-                m_byEfuseArr[idx + 30] = (byte)((u16MaxSpeedData << 4) + (byte)((u16MinSpeedData >> 7) & 0x0F));
+                m_byEfuseArr[idx + 29] = (byte)((u16MinSpeedData << 1) + ((byXON0 >> 4) & 0x01));
+                m_byEfuseArr[idx + 30] = (byte)((u16MaxSpeedData << 4) + ((u16MinSpeedData >> 7) & 0x0F));
                 m_byEfuseArr[idx + 31] = (byte)((u16MaxSpeedData >> 4) & 0xff);
             }
          
@@ -793,12 +787,8 @@ namespace IxbeZo
             // worker to its off phase.
             byte bySpdCtrl = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty;
             m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = bySpdCtrl;
-            int r = 0;
-            bool ot = true;
-
-            ot = m_bCanceled;
-            if (ot == false)
-                r = ExecuteDebugOperation();
+            if (m_bCanceled == false)
+                ExecuteDebugOperation();
 
             m_bStartFlag = false;
             m_bStopFlag = true;

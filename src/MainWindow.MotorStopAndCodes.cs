@@ -12,13 +12,9 @@ namespace IxbeZo
     {
         private int ShowChipIDInfo(byte bySlaveId, byte byChipId)
         {
-            int nRet = 0;
-            byte bySlvId;
-
-            bySlvId = (byte)(bySlaveId);
             // The raw byte is an 8-bit bus address; shifting right by one gives the 7-bit I2C
             // address that is shown and stored.
-            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = (byte)((bySlvId >> 1) & 0xFF);
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = (byte)((bySlaveId >> 1) & 0xFF);
             ////slave id
             string strSlaveId = String.Format("0x{0:X2}", m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId);
             this.textBox_SetI2CAddr.Text = strSlaveId;
@@ -31,7 +27,7 @@ namespace IxbeZo
                 this.textBox_SetChipID.Text = strChipId;
             }
 
-            return nRet;
+            return 0;
         }
 
         private void tabControl1_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -54,8 +50,6 @@ namespace IxbeZo
         /// </summary>
         private int InitTabControl(byte byTabIndex)
         {
-            int nRet = 0;
-
             this.btnDebug.Visibility = System.Windows.Visibility.Visible;
             this.btnStop.Visibility = System.Windows.Visibility.Visible;
             this.textBox_SlvID.IsEnabled = true;
@@ -78,7 +72,7 @@ namespace IxbeZo
                 m_byTabIndex = 4;
             }
 
-            return nRet;
+            return 0;
         }
 
         //stop motor
@@ -167,7 +161,6 @@ namespace IxbeZo
             const byte byI2cSlA = 0x13;
             const byte byI2cActionType = 0x04;
             byDataLen = 0x01;
-            bool bRet = false;
             UInt32 dwOutBuflen = byPageDataNumMin;
             string strSn;
             byCmdTimes = 0;
@@ -177,7 +170,7 @@ namespace IxbeZo
             if (nRet != 0)
                 return nRet;
 
-            bRet = DllDebuggerAPI.DLL_GPLB32SetOptType(byI2cActionType, byI2cSlA);
+            DllDebuggerAPI.DLL_GPLB32SetOptType(byI2cActionType, byI2cSlA);
 
             strSn = m_DevList.ElementAt(0).m_strDevSN;
 
@@ -231,7 +224,7 @@ namespace IxbeZo
             }
             else if (m_sMotorParamCfg.m_sOhterCfg.bySpdCtrlMd != SpdCtrlM_I2C)
             {
-                MessageBoxResult msgBoxRet = MessageBox.Show("Please stop motor first and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
+                MessageBox.Show("Please stop motor first and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
                 return (int)E_MstrRetTyp.E_RET_FAIL;
             }
             else
@@ -291,7 +284,7 @@ namespace IxbeZo
                     break;
 
                 case 16:
-                    dwVal = (uint)0xFFFF;
+                    dwVal = 0xFFFF;
                     break;
             }
 
@@ -300,12 +293,10 @@ namespace IxbeZo
 
         private UInt32 GetIValue(float fCurr_Value)
         {
-            UInt32 dwIValue = 0;
             // Converts amps to a fraction of the ADC reference, e.g. 10 A * 0.01 ohm * 4 / 4.5 V =
             // 0.0889, which is 2912 in Q15.
             float fValue = (fCurr_Value * m_fHW_RSHUNT * m_fHW_AMPGAIN) / m_fHW_ADC_REF;
-            dwIValue = GetQFamatVal(fValue, 15);
-            return dwIValue;
+            return GetQFamatVal(fValue, 15);
         }
 
         /// <summary>
@@ -464,35 +455,34 @@ namespace IxbeZo
         /// <param name="fLeadAngle"></param>
         private byte GetLeadAnglebyValue(float fLeadAngle)
         {
-            float fLeadAng = fLeadAngle;
             byte byIdxAngle = 0;
             // Exact float equality means only these literal values match; any other angle,
             // including a nearby rounded one, maps to index 7.
-            if (fLeadAng == 0.0F)
+            if (fLeadAngle == 0.0F)
             {
                 byIdxAngle = 0;
             }
-            else if (fLeadAng == 2.82F)
+            else if (fLeadAngle == 2.82F)
             {
                 byIdxAngle = 1;
             }
-            else if (fLeadAng == 5.64F)
+            else if (fLeadAngle == 5.64F)
             {
                 byIdxAngle = 2;
             }
-            else if (fLeadAng == 8.47F)
+            else if (fLeadAngle == 8.47F)
             {
                 byIdxAngle = 3;
             }
-            else if (fLeadAng == 11.3F)
+            else if (fLeadAngle == 11.3F)
             {
                 byIdxAngle = 4;
             }
-            else if (fLeadAng == 14.1F)
+            else if (fLeadAngle == 14.1F)
             {
                 byIdxAngle = 5;
             }
-            else if (fLeadAng == 16.9F)
+            else if (fLeadAngle == 16.9F)
             {
                 byIdxAngle = 6;
             }
@@ -585,13 +575,9 @@ namespace IxbeZo
 
         private byte GetFocEFreqMinVal(float fFocEFreqMin)
         {
-            byte byFocEFreqMin = 0;
-
             // Steps of 0.2, e.g. 3.0 gives 15. Rounded, since the division in double can fall just
             // below the whole number; values above 51 overflow the byte.
-            byFocEFreqMin = (byte)Math.Round(fFocEFreqMin / 0.2);
-
-            return byFocEFreqMin;
+            return (byte)Math.Round(fFocEFreqMin / 0.2);
         }
 
         /// <summary>
@@ -600,35 +586,34 @@ namespace IxbeZo
         /// <param name="fLockEmf"></param>
         private byte GetLockEmfVal(float fLockEmf)
         {
-            float fLockemf = fLockEmf;
             byte byIdxLockemf = 0;
             // Exact float match on powers of two from 16 down to 0.25; anything else gives index
             // 7.
-            if (fLockemf == 16.0F)
+            if (fLockEmf == 16.0F)
             {
                 byIdxLockemf = 0;
             }
-            else if (fLockemf == 8.0F)
+            else if (fLockEmf == 8.0F)
             {
                 byIdxLockemf = 1;
             }
-            else if (fLockemf == 4.0F)
+            else if (fLockEmf == 4.0F)
             {
                 byIdxLockemf = 2;
             }
-            else if (fLockemf == 2.0F)
+            else if (fLockEmf == 2.0F)
             {
                 byIdxLockemf = 3;
             }
-            else if (fLockemf == 1.0F)
+            else if (fLockEmf == 1.0F)
             {
                 byIdxLockemf = 4;
             }
-            else if (fLockemf == 0.5F)
+            else if (fLockEmf == 0.5F)
             {
                 byIdxLockemf = 5;
             }
-            else if (fLockemf == 0.25F)
+            else if (fLockEmf == 0.25F)
             {
                 byIdxLockemf = 6;
             }

@@ -26,10 +26,9 @@ namespace IxbeZo
             byte byTmpDuty = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty;
             m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = byTmpDuty;
 
-            bool bFinished = true;              
             // The start duty is stored in every case, but it is sent to the driver only while the
             // test is still running and not cancelled.
-            bFinished = m_bCanceled || (m_sMotorParamCfg.m_sOnOffTestCfg.wExecutedCnt == m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt);
+            bool bFinished = m_bCanceled || (m_sMotorParamCfg.m_sOnOffTestCfg.wExecutedCnt == m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt);
             if (!bFinished)
             {
                 nResult = ExecuteDebugOperation();
@@ -117,8 +116,8 @@ namespace IxbeZo
                             // The raw speed word is scaled against 32767 as full scale, then times
                             // m_fMotorSpeedBase. For example, a raw 16384 with a base of 3000
                             // gives about 1500.05.
-                            double avgSpeed = (float)m_wRunningSpeed / 32767f * m_fMotorSpeedBase;
-                            avgSpeed = Math.Round((double)avgSpeed, 2);
+                            double avgSpeed = m_wRunningSpeed / 32767f * m_fMotorSpeedBase;
+                            avgSpeed = Math.Round(avgSpeed, 2);
 
                             m_OnOffTestRecordS.dtBeginTime = dtBeginOnTestTime;
                             m_OnOffTestRecordS.dtEndTime = dtLastTime;                 
@@ -176,8 +175,8 @@ namespace IxbeZo
             DateTime dtNowTime = DateTime.Now;
             TimeSpan tzSpan = dtNowTime.Subtract(dtBeginOnTestTime);
           
-            double avgSpeed = (float)m_wRunningSpeed / 32767f * m_fMotorSpeedBase;
-            avgSpeed = Math.Round((double)avgSpeed, 2);
+            double avgSpeed = m_wRunningSpeed / 32767f * m_fMotorSpeedBase;
+            avgSpeed = Math.Round(avgSpeed, 2);
 
             // A start passes only if the target speed is reached within the window
             // [dMinDetectTime, dMaxDetectTime] seconds. Reaching the speed outside that window is
@@ -268,10 +267,10 @@ namespace IxbeZo
             dr["Body"] = "FT8215";
 
 
-            nTmp = (int)m_sMotorParamCfg.m_sOnOffTestCfg.wFailCnt;
+            nTmp = m_sMotorParamCfg.m_sOnOffTestCfg.wFailCnt;
             dr["FailIdx"] = nTmp;
       
-            nTmp = (int)m_wFailRealCnt;
+            nTmp = m_wFailRealCnt;
             dr["RealCnt"] = nTmp;
 
             dr["FaultCode"] = m_byOldFaultVal;

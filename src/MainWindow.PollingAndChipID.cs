@@ -8,14 +8,14 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
-using System.Windows.Threading;             //添加
-using System.Threading;                     //添加
+using System.Windows.Threading;
+using System.Threading;
 using System.Windows.Markup;
 using System.Windows.Automation.Peers;// Needed to build AutomationPeer object
 using System.Windows.Automation;
 
 using System.Windows.Interop;
-using System.Data;          //添加
+using System.Data;
 
 namespace IxbeZo
 {
@@ -40,8 +40,7 @@ namespace IxbeZo
 
                 // Status bar item 5 is the message TextBlock and item 4 is the ellipse.
                 // CompleteWork adds them in that order, so the cast fails if that order changes.
-                TextBlock textBlock1 = new TextBlock();
-                textBlock1 = (TextBlock)statusBar1.Items.GetItemAt(5);
+                TextBlock textBlock1 = (TextBlock)statusBar1.Items.GetItemAt(5);
                 textBlock1.Text = lblMessage.Content.ToString() ;
                 statusBar1.Items.Refresh();
 
@@ -64,8 +63,7 @@ namespace IxbeZo
                         if( m_byOldFaultVal != m_byFaultStatus)
                         {
                             m_sMotorParamCfg.m_sOnOffTestCfg.wFailCnt++;           //添加故障统计
-                            UInt16 tmp=m_sMotorParamCfg.m_sOnOffTestCfg.wFailCnt;
-                            textBox_FailCnt.Text=tmp.ToString();
+                            textBox_FailCnt.Text=m_sMotorParamCfg.m_sOnOffTestCfg.wFailCnt.ToString();
                             // Records how many test cycles had run when this fault was counted.
                             m_wFailRealCnt = m_sMotorParamCfg.m_sOnOffTestCfg.wExecutedCnt;
                             m_byOldFaultVal = m_byFaultStatus;
@@ -74,16 +72,14 @@ namespace IxbeZo
                             // Speed control is set to 0 before ExecuteDebugOperation runs. Each
                             // new fault therefore goes through the debug operation with zero
                             // speed, and only then is the row written.
-                            byte byVal = 0;
-                            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = byVal;
+                            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = 0;
                             ExecuteDebugOperation();
 
-                            string strFilePath = m_strFilePath;
                             // SaveAsExcel reads the fault text from m_strFailRemark, so it must be
                             // set before the call.
                             m_strFailRemark = strFaultBuf.ToString();
                             OutputDebugString(m_strFailRemark);
-                            SaveAsExcel(strFilePath);
+                            SaveAsExcel(m_strFilePath);
                         }
                     }
                     else
@@ -112,9 +108,6 @@ namespace IxbeZo
                 UInt16 dwMotorSpdSampleVal = (UInt16)((float)m_wRunningSpeed / 32767 * m_fMotorSpeedBase);     //计算电机速度
                 if ((dwMotorSpdSampleVal == 0) && (m_byMotorStatus == 0))                                //如果电机速度=0，且电机=STOP状态
                 {
-                    string strTmp= "ms"+m_byMotorStatus.ToString();
-                    string strTmp1 = "rs" + m_wRunningSpeed.ToString();
-                    string strIn = strTmp + strTmp1;
                     // While the animation exists, the countdown makes the motor read stopped on
                     // several ticks before the animation is removed and the ellipse turns yellow.
                     if(myStoryboard !=null)          //动画演示对象为黄色表明动画已经结束,为黄色时结束该对象
@@ -130,12 +123,10 @@ namespace IxbeZo
                                 // been removed.
                                 m_byFlagEllipseStopCnt = 6;
 
-                                Ellipse ellipse1 = new Ellipse();
-                                ellipse1 = (Ellipse)statusBar1.Items.GetItemAt(4);
+                                Ellipse ellipse1 = (Ellipse)statusBar1.Items.GetItemAt(4);
                                 ellipse1.Fill = Brushes.Yellow;
 
-                                TextBlock textBlock2 = new TextBlock();
-                                textBlock2 = (TextBlock)statusBar1.Items.GetItemAt(5);
+                                TextBlock textBlock2 = (TextBlock)statusBar1.Items.GetItemAt(5);
                                 textBlock2.Text = lblMessage.Content.ToString();
                                 statusBar1.Items.Refresh();
 
@@ -158,8 +149,7 @@ namespace IxbeZo
 
                 // The status bar copy of the indicator mirrors whatever colour the branches above
                 // chose.
-                Ellipse ellipse2 = new Ellipse();
-                ellipse2 = (Ellipse)statusBar1.Items.GetItemAt(4);
+                Ellipse ellipse2 = (Ellipse)statusBar1.Items.GetItemAt(4);
                 ellipse2.Fill = flagEllipse.Fill;
                 statusBar1.Items.Refresh();
 
@@ -266,8 +256,8 @@ namespace IxbeZo
                         bStatus = DllDebuggerAPI.DLL_GPLB32DownloaderGetNandID(devName, adwRegAdd, ref tS_ByteArrayDef, 2);
                         if (bStatus == 0)
                         {
-                            m_wSpdCtrl = (UInt16)((UInt16)tS_ByteArrayDef.byStatusBuf[0] <<8);
-                            m_wSpdCtrl |= (UInt16)tS_ByteArrayDef.byStatusBuf[1];
+                            m_wSpdCtrl = (UInt16)(tS_ByteArrayDef.byStatusBuf[0] <<8);
+                            m_wSpdCtrl |= tS_ByteArrayDef.byStatusBuf[1];
                         }
 
                         adwRegAdd = 64;
@@ -533,11 +523,6 @@ namespace IxbeZo
             else
             {
                 //stop的时候也会进入这个complete
-                int AorF=0;
-                int TheI2CAddr=0;
-                string strReult="";
-
-                string strDateTime = String.Format("Result = {0}", e.Result);
 
                 // Result 0 is counted as a success and shown green. Any other result is counted as
                 // a failure and shown red.
@@ -744,8 +729,7 @@ namespace IxbeZo
             // shows an invalid address.
             if (m_byCommunicationStatus == 0)
             {
-                UInt16 tt=(byte)(m_bySlaveId & 0xFF) ;
-                m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = (byte)tt;
+                m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = (byte)(m_bySlaveId & 0xFF);
                 string strHex = String.Format("0x{0:X2}", m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId);
                 textBox_SetI2CAddr.Text = strHex;
             }
@@ -768,7 +752,7 @@ namespace IxbeZo
             if (bEnabled11 == false) return 2;
 
             t_S_PreReg.adwRegVal[0] = 0x04;
-            t_S_PreReg.adwRegVal[1] = (byte)0;
+            t_S_PreReg.adwRegVal[1] = 0;
             bStatus = DllDebuggerAPI.DLL_FT8215CmdPassThrough(4, ref t_S_PreReg);
             if (bStatus != 0)
             {
@@ -807,16 +791,12 @@ namespace IxbeZo
                 return bStatus;
             }
 
-            byte temp_SlvID = (byte)0x00;
-
             m_byCommunicationStatus = (byte)t_S_PreReg.adwRegVal[1];
             if(m_byCommunicationStatus ==1)             //通讯卡住
             {
                 MessageBox.Show("Communication fail, Are you sure to connect the target?");
                 return bStatus;
             }
-
-            temp_SlvID = (byte)(t_S_PreReg.adwRegVal[0]);
 
             return bStatus;
         }
@@ -888,14 +868,14 @@ namespace IxbeZo
             return 0;
         }
 
-        #region -------order -1--------------- SetSpdPIParam ------
+        #region chip ID
         /// <summary>
         /// Every exit after SurspendReadThread must call RestoreReadThread, or background polling
         /// stays off.
         /// </summary>
         private void btn_ReadID_Click(object sender, RoutedEventArgs e)
         {
-            int bStatus0, bStatus1 = 0,bStatus2 = 0;
+            int bStatus0, bStatus2 = 0;
 
             if(btn_ReadID.IsEnabled==false)
             {
@@ -906,7 +886,6 @@ namespace IxbeZo
             SurspendReadThread();
 
             bStatus0 = 0;
-            bStatus1 = 0;
 
             DllDebuggerAPI.S_PreReg t_S_PreReg;
             t_S_PreReg = new DllDebuggerAPI.S_PreReg();
@@ -976,7 +955,7 @@ namespace IxbeZo
             {
 
                 temp = (byte)(t_S_PreReg.adwRegAdd[i]);
-                temp = (UInt32)(temp >> 1);
+                temp = temp >> 1;
                 m_byREfuseArr[38 + i] = (byte)(t_S_PreReg.adwRegVal[i]);
             }
 
@@ -994,9 +973,8 @@ namespace IxbeZo
         private int InitAllBtnDisplay(bool bParamEn)
         {
             //画面初始化操作
-            bool bEn = bParamEn;
-            btnDebug.IsEnabled = bEn;
-            btnStop.IsEnabled = bEn;
+            btnDebug.IsEnabled = bParamEn;
+            btnStop.IsEnabled = bParamEn;
             return 0;
         }
         #endregion
