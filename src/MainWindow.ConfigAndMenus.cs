@@ -38,8 +38,6 @@ namespace IxbeZo
         /// </summary>
         private bool GetFaultStringByIndex(StringBuilder strBuildTmp, byte byFaultStatus)
         {
-            string strStatus = strBuildTmp.ToString();
-
             int nIndex = 0;
             byte byMask = 0;
             // All lamps are reset to gray first, so a flag that cleared since the last read does
@@ -59,32 +57,26 @@ namespace IxbeZo
                     switch (nIndex)
                     {
                         case 0:
-                            strStatus += "Stall";
                             strBuildTmp.Append("Stall");
                             ellipse_DuZhan.Fill = Brushes.Red;
                             break;
                         case 1:
-                            strStatus += "LossPhase";
                             strBuildTmp.Append("LossPhase");
                             ellipse_LossPhase.Fill = Brushes.Red;
                             break;
                         case 2:
-                            strStatus += "OVOL";
                             strBuildTmp.Append("OVOL");
                             ellipse_OverVoltage.Fill = Brushes.Red;
                             break;
                         case 3:
-                            strStatus += "UVOL";
                             strBuildTmp.Append("UVOL");
                             ellipse_UnderVoltage.Fill = Brushes.Red;
                             break;
                         case 4:
-                            strStatus += "TSD";
                             strBuildTmp.Append("TSD");
                             ellipse_OverTemp.Fill = Brushes.Red;
                             break;
                         case 5:
-                            strStatus += "OCP";
                             strBuildTmp.Append("OCP");
                             ellipse_OverCurrent.Fill = Brushes.Red;
                             break;
@@ -373,14 +365,12 @@ namespace IxbeZo
         public int SaveSpecifyConfig(string filename)
         {
             int nRes = 0;
-            string strFilePath;
 
             // Returns 1 when no config object exists, otherwise SaveConfig's result, where 0 means
             // success.
             if (commonConfigSetting == null)
                 return 1;
-            strFilePath = filename;
-            nRes = commonConfigSetting.SaveConfig(strFilePath);
+            nRes = commonConfigSetting.SaveConfig(filename);
             if (nRes != 0)
                 return nRes;
 
@@ -412,13 +402,11 @@ namespace IxbeZo
             {
                 int nRes;
                 string strPath;
-                string strIniPath;
                 // Nothing is saved before initialization finished, so a half-built UI never
                 // overwrites the closing config.
                 if (m_isInitialized)
                 {
                     nRes = 0;
-                    strIniPath = Properties.Settings.Default.CurrentConfig;
                     ConverUIToParam();
                     UpdateUIDataToUserCfg();
                     // The stored log flag mirrors the log checkbox at save time.
@@ -484,7 +472,6 @@ namespace IxbeZo
             if (dlg.ShowDialog() == true)
             {
                 ClearUIContent();
-                nRes = 0;
                 nRes = OpenSpecifyConfig(dlg.FileName);
                 // On failure the window keeps the set it had, and that set is shown again below.
                 if (nRes != 0)
@@ -501,13 +488,11 @@ namespace IxbeZo
 
         private void MenuLoadDefaultCfg_Click(object sender, RoutedEventArgs e)
         {
-            bool bRes = true;
             ClearUIContent();
-            bRes = LoadDefaultConfig();
+            LoadDefaultConfig();
         }
         private void MenuDebug_Click(object sender, RoutedEventArgs e)
         {
-            int nRes = 0;
             // Debug is allowed only while the Debug button is enabled, and that button's state
             // stands for a connected device.
             if (!btnDebug.IsEnabled)
@@ -516,7 +501,7 @@ namespace IxbeZo
                 return;
             }
             m_eBtnOptType = E_BtnOptType.eBtn_OPT_DEBUG;
-            nRes = ExecuteDebugOperation();
+            ExecuteDebugOperation();
         }
         private void MenuStop_Click(object sender, RoutedEventArgs e)
         {
@@ -534,8 +519,6 @@ namespace IxbeZo
         }
         private void MenuSave_Click(object sender, RoutedEventArgs e)
         {
-            int nRes = 0;
-            int nRetValue = 0;
             Microsoft.Win32.SaveFileDialog dlg = new Microsoft.Win32.SaveFileDialog();
             dlg.Filter = "pfd files(*.pfd)|*.pfd";
             dlg.FilterIndex = 1;
@@ -551,7 +534,7 @@ namespace IxbeZo
             if (dlg.ShowDialog() == true)
             {
                 UpdateUIDataToUserCfg();
-                nRetValue = SaveSpecifyConfig(dlg.FileName.ToString());
+                SaveSpecifyConfig(dlg.FileName.ToString());
             }
         }
         private void textBox_SlvID_LostFocus(object sender, RoutedEventArgs e)
@@ -588,7 +571,7 @@ namespace IxbeZo
                     byte byVal = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId;
                     string strSlaveIDCfg;
                     strSlaveIDCfg = string.Format("0x" + "{0:X2}", byVal);
-                    textBox_SlvID.Text = (string)strSlaveIDCfg;
+                    textBox_SlvID.Text = strSlaveIDCfg;
                 }
                 else textBox_SlvID.Text = (string)FindResource("Cfg_UserCfgSlvID");
             }
@@ -599,9 +582,8 @@ namespace IxbeZo
         #endregion
         private void btnDebug_Click(object sender, RoutedEventArgs e)
         {
-            int nRes = 0;
             m_eBtnOptType = E_BtnOptType.eBtn_OPT_DEBUG; 
-            nRes = ExecuteDebugOperation();
+            ExecuteDebugOperation();
         }
         private int ExecuteDebugOperation()
         {
@@ -621,7 +603,6 @@ namespace IxbeZo
         }
         private bool LogWriteDataToTxt()
         {
-            bool bRes = true;
             DllDebuggerAPI.S_PreReg sLogPreReg;
             sLogPreReg = new DllDebuggerAPI.S_PreReg();
             // The log copies into fresh 384-slot arrays, so it is a snapshot of sPreReg.
@@ -638,11 +619,10 @@ namespace IxbeZo
             string strFile;
             strFile = Environment.CurrentDirectory + "\\log\\" + "logWriteReg.txt";
             WriteArrayToTxt(sLogPreReg, strFile);
-            return bRes;
+            return true;
         }
         public bool LogReadDataToTxt()
         {
-            bool bRes = true;
             DllDebuggerAPI.S_PreReg sLogPreReg;
             sLogPreReg = new DllDebuggerAPI.S_PreReg();
             sLogPreReg.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
@@ -659,11 +639,10 @@ namespace IxbeZo
             string strFile;
             strFile = Environment.CurrentDirectory + "\\log\\" + "logReadReg.txt";
             WriteArrayToTxt(sLogPreReg, strFile);
-            return bRes;
+            return true;
         }
         private bool LogWriteEfuseToTxt()
         {
-            bool bRes = true;
             DllDebuggerAPI.S_PreReg sLogEfuse;
             sLogEfuse = new DllDebuggerAPI.S_PreReg();
             sLogEfuse.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
@@ -678,11 +657,10 @@ namespace IxbeZo
             string strFile;
             strFile = Environment.CurrentDirectory + "\\log\\" + "logWriteEfuse.txt";
             WriteArrayToTxt(sLogEfuse, strFile);
-            return bRes;
+            return true;
         }
         private bool LogReadEfueToTxt()
         {
-            bool bRes = true;
             DllDebuggerAPI.S_PreReg sLogEfuse;
             sLogEfuse = new DllDebuggerAPI.S_PreReg();
             sLogEfuse.adwRegAdd = new uint[DllDebuggerAPI.MAX_I2C_SEQ_NUM];
@@ -698,7 +676,7 @@ namespace IxbeZo
             string strFile;
             strFile = Environment.CurrentDirectory + "\\log\\" + "logReadEfuse.txt";
             WriteArrayToTxt(sLogEfuse, strFile);
-            return bRes;
+            return true;
         }
         private bool ArrayToTxt(string[] array, string path)
         {
@@ -872,7 +850,7 @@ namespace IxbeZo
                 if (nIndex <= 34)
                 {
                     sPreReg.adwRegAdd[nIndex] = (uint)(0x85 + nIndex);
-                    sPreReg.adwRegVal[nIndex] = (byte)m_byEfuseArr[nIndex];
+                    sPreReg.adwRegVal[nIndex] = m_byEfuseArr[nIndex];
                 }
                 else
                 {
@@ -886,8 +864,8 @@ namespace IxbeZo
                         byAddr = 0x03;
                     else
                         byAddr = 0xF2;
-                    sPreReg.adwRegAdd[nIndex] = (uint)(byAddr);
-                    sPreReg.adwRegVal[nIndex] = (byte)m_byEfuseArr[nIndex];
+                    sPreReg.adwRegAdd[nIndex] = byAddr;
+                    sPreReg.adwRegVal[nIndex] = m_byEfuseArr[nIndex];
                 }
             }
 

@@ -27,8 +27,6 @@ namespace IxbeZo
             ushort wMaxSpeed = m_sMotorParamCfg.m_sTargetSpdCurve.wMaxSpeed;
             float fMaxCurrent = m_sMotorParamCfg.m_sTargetSpdCurve.fMaxCurrent;
 
-            NormalDrawingElement8215ClsLp CurveElement = new NormalDrawingElement8215ClsLp();
-
             //get mouse curve
             System.Windows.Point positionMouse = e.GetPosition(gridCLCurve);
             double dbMouseX = positionMouse.X;
@@ -328,7 +326,6 @@ namespace IxbeZo
             }
             else
             {
-                string strErrMessage = "invalid value, please input floating number between " + dMin + " and " + dMax;
                 return 1;
             }
             return 0;
@@ -346,7 +343,6 @@ namespace IxbeZo
             }
             else
             {
-                string strErrMessage = "invalid value, please input decimal integer between " + iMin + " and " + iMax;
                 return 1;
             }
             return 0;
@@ -418,7 +414,7 @@ namespace IxbeZo
                 {
                     // Text that is empty or not a number throws and takes the same error path as
                     // an out-of-range value, negative input included.
-                    fValue = (float)Single.Parse(strValue);
+                    fValue = Single.Parse(strValue);
                     if (fValue < 0.0 || fValue > fCur)
                     {
                         MessageBox.Show("invalid value, please input float data between 0.0 and " + fCur.ToString());
@@ -459,7 +455,7 @@ namespace IxbeZo
                 {
                     // UInt16.Parse throws for negative numbers, decimals, or values above 65535,
                     // so all of those get the error message.
-                    wValue = (ushort)UInt16.Parse(strValue);
+                    wValue = UInt16.Parse(strValue);
                     if (wValue > wSped)
                     {
                         MessageBox.Show("invalid value, please input decimal integer between 0 and " + wSped);
@@ -556,7 +552,7 @@ namespace IxbeZo
 
                 try
                 {
-                    fValue = (float)Single.Parse(strValue);
+                    fValue = Single.Parse(strValue);
                     if (fValue < 0.0 || fValue > fCur)
                     {
                         MessageBox.Show("invalid value, please input float data between 0.0 and " + fCur.ToString());
@@ -594,7 +590,7 @@ namespace IxbeZo
 
                 try
                 {
-                    wValue = (ushort)UInt16.Parse(strValue);
+                    wValue = UInt16.Parse(strValue);
                     if (wValue > wSped)
                     {
                         MessageBox.Show("invalid value, please input decimal integer between 0 and " + wSped);
@@ -913,11 +909,9 @@ namespace IxbeZo
             }
 
             //ProcessBar
-            ProgressBar pBar1 = new ProgressBar();
-
             // Item 6 is the progress bar added above. This cast depends on the add order staying
             // unchanged.
-            pBar1 = (ProgressBar)statusBar1.Items.GetItemAt(6);//end index
+            ProgressBar pBar1 = (ProgressBar)statusBar1.Items.GetItemAt(6);//end index
 
             Duration duration1 = new Duration(TimeSpan.FromSeconds(1));
             DoubleAnimation doubleanimation1 = new DoubleAnimation(40, duration1);
@@ -984,19 +978,14 @@ namespace IxbeZo
             // Shows hours through hundredths, for example "00:00:01.23".
             string strConvertTime = timeSpan.ToString(@"hh\:mm\:ss\.ff");
 
-            TextBlock textBlockElapsedValue = new TextBlock();
-            textBlockElapsedValue.Text = strConvertTime;
-
             // This replaces the placeholder "00:00:00" that was added at status-bar index 3.
-            textBlockElapsedValue = (TextBlock)statusBar1.Items.GetItemAt(3);
+            TextBlock textBlockElapsedValue = (TextBlock)statusBar1.Items.GetItemAt(3);
             textBlockElapsedValue.Text = strConvertTime;
             statusBar1.Items.Refresh();
 
             //move progress bar
 
-            ProgressBar pBar2 = new ProgressBar();
-
-            pBar2 = (ProgressBar)statusBar1.Items.GetItemAt(6);//end index, index start from zero
+            ProgressBar pBar2 = (ProgressBar)statusBar1.Items.GetItemAt(6);//end index, index start from zero
 
             Duration duration2 = new Duration(TimeSpan.FromSeconds(1));
             DoubleAnimation doubleanimation2 = new DoubleAnimation(100, duration2);
@@ -1100,7 +1089,7 @@ namespace IxbeZo
                 //check the input valid
                 try
                 {
-                    float fValue = (float)(float.Parse(strValue));
+                    float fValue = float.Parse(strValue);
                     // The start current must be between 0.001 and 10.000 inclusive, so 0 is
                     // rejected.
                     if (fValue < 0.001 || fValue > 10.000)
@@ -1139,7 +1128,7 @@ namespace IxbeZo
                 //check the input valid
                 try
                 {
-                    float fValue = (float)(float.Parse(strValue));
+                    float fValue = float.Parse(strValue);
                     // DQ Kp is limited to 0.0 through 4.0 inclusive.
                     if (fValue < 0.0 || fValue > 4.0)
                     {
@@ -1177,7 +1166,7 @@ namespace IxbeZo
                 //check the input valid
                 try
                 {
-                    float fValue = (float)(float.Parse(strValue));
+                    float fValue = float.Parse(strValue);
                     // DQ Ki is limited to 0.0 through 0.5 inclusive.
                     if (fValue < 0.0 || fValue > 0.5)
                     {

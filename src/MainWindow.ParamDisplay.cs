@@ -228,7 +228,7 @@ namespace IxbeZo
             textBox_WOutMax.Text = m_sMotorParamCfg.m_sRunCfg.byWoutMax.ToString();
 
             // Widened to ushort for HandleWOutMaxDisplay. The value stays within 0 to 255.
-            ushort u16Speed = (ushort)m_sMotorParamCfg.m_sRunCfg.byWoutMax;
+            ushort u16Speed = m_sMotorParamCfg.m_sRunCfg.byWoutMax;
             HandleWOutMaxDisplay(u16Speed);
 
             // 处理特殊参数
@@ -460,23 +460,18 @@ namespace IxbeZo
             motorparamword = string.Format("0x{0:X2}", byTemp);
             textBox_UID1.Text = motorparamword;
             textBox_SetChipID.Text = motorparamword;
-            byTemp = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty;
-            textBox_StartDuty.Text = byTemp.ToString();
-            byTemp = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration;
-            textBox_StartDurationTime.Text = byTemp.ToString();
-            byTemp = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty;
-            textBox_StopDuty.Text = byTemp.ToString();
-            byTemp = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration;
-            textBox_StopDurationTime.Text = byTemp.ToString();
-            ushort u16Temp = m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt;
-            textBox_TotalOnOffCnt.Text = u16Temp.ToString();
+            textBox_StartDuty.Text = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty.ToString();
+            textBox_StartDurationTime.Text = m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration.ToString();
+            textBox_StopDuty.Text = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty.ToString();
+            textBox_StopDurationTime.Text = m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration.ToString();
+            textBox_TotalOnOffCnt.Text = m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt.ToString();
             bool bOnOffTestEn = m_sMotorParamCfg.m_sOnOffTestCfg.byOnOffTestEn == 1;
             checkBox_EnNewOnOffTest.IsChecked = bOnOffTestEn;
             InitOnOffConfig(bOnOffTestEn);
 
             // The done and fail counters are not read from the configuration. They show 0 on every
             // display pass.
-            u16Temp = 0;
+            ushort u16Temp = 0;
             textBox_DoneCnt.Text = u16Temp.ToString();
             u16Temp = 0;
             textBox_FailCnt.Text = u16Temp.ToString();

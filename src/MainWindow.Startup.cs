@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 using System.Windows.Shapes;
-using System.Windows.Threading;
 using Microsoft.Win32;
 using System.Xml;
 using System.Data.SqlClient;
@@ -28,7 +27,6 @@ namespace IxbeZo
         private List<string> arrDeviceSN = new List<string>();
         private List<string> arrPulloutDeviceSN = new List<string>();
         public List<CDevListItemData> m_DevList = new List<CDevListItemData>();
-        //增加面板数组
         private List<DllDebuggerAPI.S_DevMapInfo> arrPortMapInfo = new List<DllDebuggerAPI.S_DevMapInfo>();
         List<ParamStructureDef.S_OnOffTestRecordCfg> m_OnOffTestTotalList = new List<ParamStructureDef.S_OnOffTestRecordCfg>();
         private List<double> m_TimeList = new List<double>();
@@ -60,9 +58,6 @@ namespace IxbeZo
         private int m_Filter_y0 = 0;      //MainWindow窗口尚未打开之前,上一次所保存的x,y方向
         private bool m_isWindowClosing = false;   //判断MainWindow窗口是否被关闭
 
-        /// <summary>
-        /// new add
-        /// </summary>
         public TextBlock txtOldItem = new TextBlock();
         public TextBlock txtNewItem = new TextBlock();
 
@@ -190,8 +185,7 @@ namespace IxbeZo
             bool bIsOpenNewOnOffTest = checkBox_EnNewOnOffTest.IsChecked == true ? true : false;
             InitOnOffConfig(bIsOpenNewOnOffTest);
 
-            uint i32OkFailFlag = 0x00;
-            m_dwOkFailFlag = i32OkFailFlag;
+            m_dwOkFailFlag = 0x00;
             m_wHubIndex = 0;
             m_wPortIndex = 0;
             m_byMotorStatus = 0;
@@ -349,10 +343,10 @@ namespace IxbeZo
             // An empty CurrentConfig setting means no config was saved before, so the defaults are
             // used. If opening the saved file returns anything other than 0, the defaults are
             // loaded and the UI update below is skipped.
-            if (strConfigPath.Length > 0)//path2
+            if (strConfigPath.Length > 0)
             {
                 iRetval = OpenSpecifyConfig(strConfigPath);
-                if (iRetval != 0)//path3 default
+                if (iRetval != 0)
                 {
                     iRet = LoadDefaultConfig();
                     return iRet;
@@ -445,13 +439,6 @@ namespace IxbeZo
             comboBox_SpeedVSet.Items.Clear();
             comboBox_FocDebug34.Items.Clear();
 
-            // The slave ID and UID1 are formatted as two-digit hex, so 0x05 becomes "0x05".
-            byte bySerNum = m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId;
-            string strTxt = string.Format("0x{0:X2}", bySerNum);
-
-            bySerNum = m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1;
-            strTxt = string.Format("0x{0:X2}", bySerNum);
-
             return true;
         }
 
@@ -521,15 +508,14 @@ namespace IxbeZo
         /// </summary>
         private static void ExpandInternal(ItemsControl targetItemContainer)
         {
-            var targetItemControl = targetItemContainer;
             // The recursion stops when it reaches a node with no ItemsSource, which is a leaf. It
             // also stops on a non-ItemsControl, since the cast gives null.
-            if (targetItemControl == null || targetItemControl.ItemsSource == null)
+            if (targetItemContainer == null || targetItemContainer.ItemsSource == null)
                 return;
 
-            foreach (var item in targetItemControl.ItemsSource)
+            foreach (var item in targetItemContainer.ItemsSource)
             {
-                var currentContainer = targetItemControl.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem;
+                var currentContainer = targetItemContainer.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem;
                 if (currentContainer == null)
                     continue;
 

@@ -89,10 +89,10 @@ namespace IxbeZo
             m_sMotorParamCfg.m_sFocParamCfg.bySampleTime = byte.Parse(txtBlock_SampleTime.Text);
             m_sMotorParamCfg.m_sFocParamCfg.bySpdBw = byte.Parse(txtBlock_SpdBw.Text);
             m_sMotorParamCfg.m_sFocParamCfg.byEbwMode = byte.Parse(txtBlock_EBwMode.Text);
-            m_sMotorParamCfg.m_sFocParamCfg.fLeadAngleSet = (float)float.Parse(txtBlock_LeadAngle.Text);
+            m_sMotorParamCfg.m_sFocParamCfg.fLeadAngleSet = float.Parse(txtBlock_LeadAngle.Text);
             m_sMotorParamCfg.m_sFocParamCfg.byEkNum = byte.Parse(txtBlock_EKNum.Text);
             m_sMotorParamCfg.m_sFocParamCfg.wEbw = ushort.Parse(textBox_EBw.Text);
-            m_sMotorParamCfg.m_sFocParamCfg.fAtoBw = (float)float.Parse(textBox_AtoBw.Text);
+            m_sMotorParamCfg.m_sFocParamCfg.fAtoBw = float.Parse(textBox_AtoBw.Text);
 
             //IPDAlign
             m_sMotorParamCfg.m_sIpdAlignCfg.byRpdAlignEn = (byte)comboBox_RPDAlign.SelectedIndex;
@@ -137,9 +137,9 @@ namespace IxbeZo
 
             //Start
             m_sMotorParamCfg.m_sStartCfg.byControlMode = (byte)comboBox_ContrlMode.SelectedIndex;
-            m_sMotorParamCfg.m_sStartCfg.fStartCurrent = (float)float.Parse(textBox_StartCurrent.Text);
+            m_sMotorParamCfg.m_sStartCfg.fStartCurrent = float.Parse(textBox_StartCurrent.Text);
             m_sMotorParamCfg.m_sStartCfg.byFocEfreqAccx = byte.Parse(textBlock_EFreQAcc.Text);
-            m_sMotorParamCfg.m_sStartCfg.fFocEfreqMinx = (float)float.Parse(textBlock_EFreQMin.Text);
+            m_sMotorParamCfg.m_sStartCfg.fFocEfreqMinx = float.Parse(textBlock_EFreQMin.Text);
             if (radioButton_EFreQHold_1x.IsChecked == true)
                 m_sMotorParamCfg.m_sStartCfg.byFocEfreqHold = 0x00;
             if (radioButton_EFreQHold_2x.IsChecked == true)
@@ -173,10 +173,10 @@ namespace IxbeZo
             m_sMotorParamCfg.m_sRunCfg.byStbInc = byte.Parse(textBlock_StbInc.Text);
             m_sMotorParamCfg.m_sRunCfg.byStaInc = byte.Parse(textBlock_StaInc.Text);
 
-            m_sMotorParamCfg.m_sRunCfg.fDqKp = (float)float.Parse(textBox_DQKp.Text);
-            m_sMotorParamCfg.m_sRunCfg.fDqKi = (float)float.Parse(textBox_DQKi.Text);
-            m_sMotorParamCfg.m_sRunCfg.fWKp = (float)float.Parse(textBox_WKp.Text);
-            m_sMotorParamCfg.m_sRunCfg.fWKi = (float)float.Parse(textBox_WKi.Text);
+            m_sMotorParamCfg.m_sRunCfg.fDqKp = float.Parse(textBox_DQKp.Text);
+            m_sMotorParamCfg.m_sRunCfg.fDqKi = float.Parse(textBox_DQKi.Text);
+            m_sMotorParamCfg.m_sRunCfg.fWKp = float.Parse(textBox_WKp.Text);
+            m_sMotorParamCfg.m_sRunCfg.fWKi = float.Parse(textBox_WKi.Text);
             m_sMotorParamCfg.m_sRunCfg.byWoutMax = byte.Parse(textBox_WOutMax.Text);
 
             // Read here, before the Run fields, because it chooses which field the PwmOnOffhys
@@ -243,8 +243,8 @@ namespace IxbeZo
             m_sMotorParamCfg.m_sProtectCfg.wLockMinSpeed = ushort.Parse(textBox_LockMinSpeed.Text);
             m_sMotorParamCfg.m_sProtectCfg.wLocMaxSpeed = ushort.Parse(textBox_LockMaxSpeed.Text);
             m_sMotorParamCfg.m_sProtectCfg.byLockEmfThd = byte.Parse(textBlock_LockEmfThd.Text);
-            m_sMotorParamCfg.m_sProtectCfg.fLockEmf = (float)float.Parse(TextBox_LockEmf.Text);
-            m_sMotorParamCfg.m_sProtectCfg.fLpNorhCurrent = (float)float.Parse(textBox_LPNorhCur.Text);
+            m_sMotorParamCfg.m_sProtectCfg.fLockEmf = float.Parse(TextBox_LockEmf.Text);
+            m_sMotorParamCfg.m_sProtectCfg.fLpNorhCurrent = float.Parse(textBox_LPNorhCur.Text);
 
 
             //Other
@@ -360,16 +360,10 @@ namespace IxbeZo
 
 
             //ADDRESS
-            byte bySlvId = 0;
-            string itemName = textBox_SlvID.Text;
             // Parsed as hexadecimal, so "1F" gives 31. Text above FF throws OverflowException.
-            bySlvId = Convert.ToByte(itemName, 16);
-            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = bySlvId;
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.bySlaveId = Convert.ToByte(textBox_SlvID.Text, 16);
 
-            bySlvId = 0;
-            itemName = textBox_UID1.Text;
-            bySlvId = Convert.ToByte(itemName, 16);
-            m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1 = bySlvId;
+            m_sMotorParamCfg.m_sUserStatusInfoCfg.UID1 = Convert.ToByte(textBox_UID1.Text, 16);
             // Base-10 byte, unlike the hex slave ID and UID1 above.
             m_sMotorParamCfg.m_sUserStatusInfoCfg.bySpdCtrl = byte.Parse(textBox_SpdCtrl.Text);
 
@@ -397,26 +391,16 @@ namespace IxbeZo
                 // The on/off test fields are only updated while the checkbox is ticked, and
                 // otherwise keep earlier values. Base-10 parsing limits duties and durations to
                 // 0–255.
-                string bItemName = textBox_StartDuty.Text;
-                byte bySlavID = Convert.ToByte(bItemName, 10);
-                m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty = bySlavID;
+                m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuty = Convert.ToByte(textBox_StartDuty.Text, 10);
 
-                bItemName = textBox_StartDurationTime.Text;
-                bySlavID = Convert.ToByte(bItemName, 10);
-                m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration = bySlavID;
+                m_sMotorParamCfg.m_sOnOffTestCfg.byStartDuration = Convert.ToByte(textBox_StartDurationTime.Text, 10);
 
-                bItemName = textBox_StopDuty.Text;
-                bySlavID = Convert.ToByte(bItemName, 10);
-                m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty = bySlavID;
+                m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuty = Convert.ToByte(textBox_StopDuty.Text, 10);
 
-                bItemName = textBox_StopDurationTime.Text;
-                bySlavID = Convert.ToByte(bItemName, 10);
-                m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration = bySlavID;
+                m_sMotorParamCfg.m_sOnOffTestCfg.byStopDuration = Convert.ToByte(textBox_StopDurationTime.Text, 10);
 
-                bItemName = textBox_TotalOnOffCnt.Text;
                 // The total count is parsed to a ushort, so it ranges 0–65535.
-                ushort bySlavCnt = Convert.ToUInt16(bItemName, 10);
-                m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt = bySlavCnt;
+                m_sMotorParamCfg.m_sOnOffTestCfg.wTotalSetCnt = Convert.ToUInt16(textBox_TotalOnOffCnt.Text, 10);
             }
 
             // Reached only when every field parsed.
@@ -433,7 +417,7 @@ namespace IxbeZo
             // are read, P0 sets Minimum and P4 sets Maximum. FindResource throws if a key is
             // missing, and the cast throws if a resource is not a string.
             slider.Ticks = null;
-            double dbMin = 0, dbMax = 0, dbDef = 0;
+            double dbMin = 0, dbMax = 0;
             ushort us = 0;
 
             DoubleCollection collection = new DoubleCollection();

@@ -152,7 +152,7 @@ namespace IxbeZo
         #region Button Variable
         private E_BtnOptType m_eBtnOptType;
 
-        /// <summary>   /* NEW SPEED CONTROL, Rsense, AmpGain. */ </summary>       
+        /// <summary>   /* Rsense, AmpGain. */ </summary>       
         private float m_fHW_RSHUNT;
         private float m_fHW_AMPGAIN;
         private float m_fHW_ADC_REF;
