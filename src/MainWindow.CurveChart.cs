@@ -92,7 +92,7 @@ namespace IxbeZo
             fOCDrawingElement8215.SetCtrlCurveParam(curveEnSpd, byPwmX98En, pwmRevEn);
             // These two calls run before any table slot is written below, so the point values set
             // afterwards are the ones the chart keeps.
-            fOCDrawingElement8215.InitEfuseBuffer(pwmOffDis, controlMode);
+            fOCDrawingElement8215.InitPointBuffer(pwmOffDis, controlMode);
 
             /**转速模式**/
             if (controlMode == 0)

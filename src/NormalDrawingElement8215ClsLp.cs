@@ -15,7 +15,7 @@ namespace IxbeZo
     class NormalDrawingElement8215ClsLp : System.Windows.FrameworkElement
     {
         /// <summary>
-        /// Capacity of both point tables. InitEfuseBuffer clears exactly this many entries, so it
+        /// Capacity of both point tables. InitPointBuffer clears exactly this many entries, so it
         /// must not exceed the length the arrays are created with.
         /// </summary>
         public const ushort MAX_BUF_SIZE = 10;
@@ -94,7 +94,7 @@ namespace IxbeZo
 
         /// <summary>
         /// Stores the curve flags only. The point count is not recomputed here, so call this before
-        /// InitEfuseBuffer, which reads m_byCurveEnSpd100 and m_byX98En.
+        /// InitPointBuffer, which reads m_byCurveEnSpd100 and m_byX98En.
         /// </summary>
         public void SetCtrlCurveParam(byte byCurveEnSpd, byte byX98En, byte byPwmRevEn)
         {
@@ -114,7 +114,7 @@ namespace IxbeZo
         /// X98En set the count is one higher than without it, and with PwmOffDis set it is one
         /// lower than without it.
         /// </summary>
-        public void InitEfuseBuffer(byte byPwmOffDis, byte byCtrlMode)
+        public void InitPointBuffer(byte byPwmOffDis, byte byCtrlMode)
         {
 
             for (int i = 0; i < MAX_BUF_SIZE; i++)
@@ -2355,7 +2355,7 @@ namespace IxbeZo
         }
 
         /// <summary>
-        /// Overrides the count chosen by InitEfuseBuffer. Every drawing routine reads up to index
+        /// Overrides the count chosen by InitPointBuffer. Every drawing routine reads up to index
         /// m_i32Cnt - 1, plus the i + 2 and byValue - (i + 2) lookahead, so the value must fit the
         /// tables and the layouts above.
         /// </summary>
