@@ -72,9 +72,9 @@ namespace IxbeZo
             // Current-mode level at the 98 % point: 1.1 * fMaxCurrent - byYMaxSel * 0.025 *
             // fMaxCurrent. Example: fMaxCurrent = 10 and byYMaxSel = 8 give 11 - 2 = 9.
             fYMaxVal = (float)(fMaxCurrent * 0.025);
-            fCurSel_YMax = (float)(byYMaxSel * fYMaxVal);
+            fCurSel_YMax = byYMaxSel * fYMaxVal;
             fCurStep = (float)(fMaxCurrent * 0.10);
-            fCurTop = (float)(fMaxCurrent + fCurStep);
+            fCurTop = fMaxCurrent + fCurStep;
             fCurSel_YMax = fCurTop - fCurSel_YMax;
 
             // Other-mode level at the 98 % point, in whole numbers. Each ushort cast truncates.
